@@ -1,0 +1,17 @@
+namespace AnimatedTextureAtlas {
+	/// <summary>
+	/// Names a row and how many frames of it to play.
+	/// </summary>
+	public class TexAtlasAnimationData {
+		public string Name;
+		public int StartRow;
+		public int FrameCount;
+
+		public TexAtlasAnimationData( string name, int startRow, int frameCount ) {
+			Name = name;
+			StartRow = startRow;
+			FrameCount = frameCount;
+		}
+	}
+
+}

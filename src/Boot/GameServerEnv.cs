@@ -1,0 +1,12 @@
+namespace Boot
+{
+    /// <summary>
+    /// Member names are lowercase, so ToString() yields lowercase strings.
+    /// </summary>
+    public enum GameServerENV
+    {
+        dev,
+        staging,
+        live
+    }
+}

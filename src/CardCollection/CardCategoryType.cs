@@ -1,0 +1,11 @@
+namespace CardCollection
+{
+    /// <summary>
+    /// Categories used for browsing the card collection.
+    /// </summary>
+    public enum CardCategoryType
+    {
+        Guildians,
+        Quests
+    }
+}
