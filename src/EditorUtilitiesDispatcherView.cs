@@ -13,7 +13,6 @@ using Utils;
 using World;
 using World.Commands;
 using World.Zones;
-using World.Zones.Colosseums;
 using World.Zones.Cities;
 using World.Zones.Quests;
 

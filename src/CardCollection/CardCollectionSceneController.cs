@@ -127,7 +127,7 @@ namespace CardCollection
             ItemModel itemModel = playerInventoryModel.GetItemByID(itemID);
             // Any item that is not a guildian is treated as a zone key. The "as" cast yields null
             // for any other item type.
-            CardCategoryType categoryType = (itemModel.ItemType == ItemType.Guildian ? CardCategoryType.Guildians : CardCategoryType.Zones);
+            CardCategoryType categoryType = (itemModel.ItemType == ItemType.Guildian ? CardCategoryType.Guildians : CardCategoryType.Quests);
 
             string categoryKeyword = null;
             if (categoryType == CardCategoryType.Guildians)

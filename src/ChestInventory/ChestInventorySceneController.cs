@@ -13,7 +13,6 @@ using Inventory.Cards.Guildians;
 using ChestInventory.Melting;
 using Sounds;
 using Inventory.BuffCards;
-using Tweening;
 using ChestInventory.Commands;
 using CardCollection;
 

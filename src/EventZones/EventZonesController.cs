@@ -14,7 +14,6 @@ using World.Zones;
 using World.Commands;
 using PlayFab.ClientModels;
 using Newtonsoft.Json;
-using SimpleJSON;
 
 namespace EventZones
 {

@@ -1,7 +1,7 @@
 namespace GuildQuestAchievements {
   using DIFramework;
-  using GuildQuestAchievements.Commands;
-  using GuildQuestAchievements.Dispatchers;
+  using global::GuildQuestAchievements.Commands;
+  using global::GuildQuestAchievements.Dispatchers;
 
   public class SetupGuildQuestAchievementsCMD {
 

@@ -2,7 +2,6 @@ using System;
 using Inventory.Buffs;
 using UI;
 using UnityEngine;
-using Rarity = Inventory.Rarity.RarityType;
 using Unlocks;
 
 namespace Inventory
@@ -37,7 +36,7 @@ namespace Inventory
         public string Name;//resolved on client only
         public string Description;//resolved on client only
         public ItemType ItemType;
-        public Rarity RarityType;
+        public Rarity.RarityType RarityType;
         public int StackedCount;//number of the same (ID、RarityType and Name) items in the stack
         public uint PurchaseExpirySec;
         public BuffModel BuffModel;
@@ -55,7 +54,7 @@ namespace Inventory
         }
         
         public ItemModel(string id, string name, string description, 
-            ItemType itemType, Rarity rarityType, int stackedCount
+            ItemType itemType, Rarity.RarityType rarityType, int stackedCount
             , string[] firstTimeRewardIDs, bool showFirstTimeReward)
         {
             ID = id;

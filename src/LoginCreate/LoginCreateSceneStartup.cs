@@ -16,7 +16,7 @@ namespace LoginCreate
 			DependencyContainer container = AppContext.Instance.DependencyContainer;
 
 			if(container.HasRegisteredInstance<CoRoutine.CoRoutineRunner>() == false)
-				SceneManager.LoadScene(Scenes.BOOT);
+				SceneManager.LoadScene(AppSceneConstants.BOOT);
 		}
 
 		public void Run()

@@ -6,7 +6,6 @@ using Transmute.Commands;
 using UI;
 using UI.Commands;
 using UpdateDispatch;
-using Common;
 using World;
 using World.Commands;
 

@@ -9,9 +9,6 @@ using World.Zones.Quests;
 using Currency;
 using UI.OfflineProgress;
 using UpdateDispatch;
-using Player.Titles;
-using Player.Titles.TitleUnlocks;
-using Player.Titles.TitleView;
 
 namespace OfflineProgress
 {

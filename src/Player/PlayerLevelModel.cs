@@ -1,13 +1,7 @@
 using System;
 using Tutorial;
-using Guildians;
 using Inventory;
-using UI.Popups.Modals;
-using UI.Screens.Head.Tooltips;
 using World;
-using Universe;
-using World.Logic;
-using World.Logic.Simulation;
 using UnityEngine;
 
 namespace Player

@@ -1,6 +1,4 @@
-using UI.Screens.Head.Tooltips;
 using World.Zones;
-using Guildians;
 
 namespace Prestige
 {

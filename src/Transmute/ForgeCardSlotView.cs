@@ -1,5 +1,4 @@
 using Inventory.BuffCards;
-using RSG;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

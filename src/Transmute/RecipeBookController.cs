@@ -5,6 +5,7 @@ using Inventory;
 using Inventory.Transmutation;
 using Player;
 using DIFramework;
+using AppContext = DIFramework.AppContext;
 using Rarity;
 
 using UnityEngine.Events;
@@ -86,7 +87,7 @@ public class RecipeBookController {
             // A rarity ingredient stores the rarity as an integer string in IngredientValues and
             // accepts any item of that rarity, so it is labelled "ANY". A non-numeric value throws
             // from int.Parse.
-            if (recipe.IngredientTypeKeys[i] == ItemType.Rarity) {
+            if (recipe.IngredientTypeKeys[i] == TransmuteIngredientType.Rarity) {
                 RarityType rarityType = (RarityType)int.Parse(recipe.IngredientValues[i]);
                 this.ingredientRaritiesHelper.Add(rarityType);
                 this.ingredientNamesHelper.Add("ANY");

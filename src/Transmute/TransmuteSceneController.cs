@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Player;
 using DIFramework;
+using AppContext = DIFramework.AppContext;
 
 /// <summary>
 /// Tracks the four forge slots, their summed gold cost and whether forging is affordable, and wires

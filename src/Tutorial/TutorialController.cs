@@ -3,7 +3,6 @@ using GuildQuestAnalytics;
 using Inventory;
 using Inventory.Cards.Guildians;
 using Inventory.Guildians;
-using Net.Services.Analytics;
 using Net.Services.Inventory;
 using Player;
 using SaveGame;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DIFramework;
-using DIEvents;
 using UI;
 using UI.Quests;
 

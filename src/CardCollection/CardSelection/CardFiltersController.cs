@@ -90,7 +90,7 @@ namespace CardCollection.CardSelection
         /// </summary>
         public void ChangeFiltersSet(CardCategoryType cardCategoryType, string subType)
         {
-            if (cardCategoryType == CardCategoryType.Guildian)
+            if (cardCategoryType == CardCategoryType.Guildians)
             {
                 this.currentFiltersSet = this.guildianFilterSet;
                 // The set is switched before this check, so a throw still leaves the guildian set

@@ -6,7 +6,6 @@ using Inventory.BuffCards;
 using Inventory.Buffs;
 using Player;
 using Rarity;
-using TutorialController;
 using UniRx;
 using UnityEngine;
 using CardCollection;
@@ -159,7 +158,7 @@ namespace CardCollection.CardSelection
             }
             else
             {
-                cardListElemView.SetCardEquipped( equipped: true, equipDetails: CardCollectionConstants.BuildEquipDetailsFromSlot( slotItemModel ) );
+                cardListElemView.SetCardEquipped( equipped: true, details: CardCollectionConstants.BuildEquipDetailsFromSlot( slotItemModel ) );
             }
         }
 

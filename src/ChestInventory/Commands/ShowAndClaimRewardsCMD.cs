@@ -113,7 +113,7 @@ namespace ChestInventory.Commands
                         rewardItemModel = existingItem.Clone();
                         rewardItemModel.StackedCount = 1;
                     }
-                    new SpawnBuffCardViewCMD(rewardItemModel as BuffCardItemModel, "ChestInventory", onCompleteHandler: onCardSpawned).Execute();
+                    new SpawnBuffCardViewCMD(rewardItemModel as BuffCardItemModel, "ChestInventory", 0f, null, onCompleteHandler: onCardSpawned).Execute();
                 }
                 else if (rewardItemModel is GuildianItemModel)
                 {
@@ -124,7 +124,7 @@ namespace ChestInventory.Commands
                     GuildianItemModel existingItem = playerInventoryModel.GetItemByID(chestRewardItemModels[i].ID) as GuildianItemModel;
                     GuildianItemModel itemModel = (existingItem == null) ? chestRewardItemModels[i] as GuildianItemModel : existingItem;
 
-                    new Inventory.Guildians.Commands.SpawnGuildianCardViewCMD(itemModel, "ChestInventory", onCompleteHandler: onCardSpawned).Execute();
+                    new Inventory.Guildians.Commands.SpawnGuildianCardViewCMD(itemModel, "ChestInventory", 0f, null, onCompleteHandler: onCardSpawned).Execute();
                 }
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using Trinkets;
 using UnityEngine;
 
 namespace GuildianRuins.Monolith

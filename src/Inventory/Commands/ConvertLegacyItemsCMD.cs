@@ -81,10 +81,9 @@ namespace Inventory.Commands
                     if(catalogModel.AllItems[i].IsLegacy)
                     {
                         ItemModel playerItem = playerInventoryModel.GetItemByID(catalogModel.AllItems[i].ID);
-                        // Removals do not save, so the caller must persist both the catalog and
-                        // the inventory.
-                        if (playerItem != null) { playerInventoryModel.RemoveItem(playerItem, saveInventory: false); }
-                        catalogModel.RemoveItem(catalogModel.AllItems[i], saveCatalog: false);
+                        // Each legacy item goes from the catalog and the inventory with its whole stack.
+                        if (playerItem != null) { playerInventoryModel.RemoveItem(playerItem, removeAllFromStack: true); }
+                        catalogModel.RemoveItem(catalogModel.AllItems[i], removeAllFromStack: true);
                     }
                 }
 

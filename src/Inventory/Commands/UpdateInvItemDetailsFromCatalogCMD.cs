@@ -45,8 +45,8 @@ namespace Inventory.Commands
 
             for (int i = 0; i < idsToRemoveFromPlayerInventory.Count; i++)
             {
-                // Each removal saves the inventory.
-                inventoryModel.RemoveItem(idsToRemoveFromPlayerInventory[i], saveInventory: true);
+                // The whole stack goes, since the catalog no longer holds the item.
+                inventoryModel.RemoveItem(idsToRemoveFromPlayerInventory[i], removeAllFromStack: true);
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Rarity = Inventory.Rarity.RarityType;
 
 namespace Inventory.Transmutation
 {
@@ -10,7 +9,7 @@ namespace Inventory.Transmutation
         public string[] IngredientValues;
         public TransmuteResultType TransmuteResultType;
         public string TransmuteResultValue;
-        public Rarity[] DropTableRarities;
+        public Rarity.RarityType[] DropTableRarities;
         public int NumSpecificItemIDs;
 
         public TransmuteRecipeItemModel() {}
@@ -19,7 +18,7 @@ namespace Inventory.Transmutation
         /// A null customData leaves every recipe field at its default. Otherwise it is JSON whose
         /// list fields are comma-separated, such as keys "1,2" with values "a,b".
         /// </summary>
-        public TransmuteRecipeItemModel(string id, string name, string description, Rarity rarityType, 
+        public TransmuteRecipeItemModel(string id, string name, string description, Rarity.RarityType rarityType, 
             int stackedCount, string[] firstTimeRewardIDs, bool showFirstTimeReward, string customData = null) 
             : base(id, name, description, ItemType.TransmuteRecipe, rarityType, stackedCount, firstTimeRewardIDs, showFirstTimeReward)
         {
@@ -45,7 +44,7 @@ namespace Inventory.Transmutation
 
                     // Only BuffCardRarity values are validated as a defined Rarity. All values are
                     // stored as their original text.
-                    if (IngredientTypeKeys[i] == TransmuteIngredientType.BuffCardRarity && !Enum.IsDefined(typeof(Rarity), int.Parse(vals[i])))
+                    if (IngredientTypeKeys[i] == TransmuteIngredientType.BuffCardRarity && !Enum.IsDefined(typeof(Rarity.RarityType), int.Parse(vals[i])))
                         throw new Exception("Invalid BuffCard Rarity Specified.");
 
                     // Counts how many ingredients name a specific item ID.
@@ -66,10 +65,10 @@ namespace Inventory.Transmutation
                 if (!string.IsNullOrEmpty(raw.DropTableRarities))
                 {
                     string[] rarities = raw.DropTableRarities.Trim().Split(',');
-                    DropTableRarities = new Rarity[rarities.Length];
+                    DropTableRarities = new Rarity.RarityType[rarities.Length];
                     for (int i = 0; i < rarities.Length; i++)
                     {
-                        DropTableRarities[i] = (Rarity)int.Parse(rarities[i]);
+                        DropTableRarities[i] = (Rarity.RarityType)int.Parse(rarities[i]);
                     }
                 }
             }

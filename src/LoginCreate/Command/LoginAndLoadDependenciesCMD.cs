@@ -3,21 +3,17 @@ using DIFramework;
 using PlayFab;
 using Net.Services.Inventory;
 using Inventory.Commands;
-using Net.Services.Inventory.Commands;
 using Player.Commands;
 using Player;
 using System.Collections;
 using System.Collections.Generic;
 using CoRoutine;
 using UnityEngine;
-using IAPStore.Purchase;
 using Scripts.Server;
 using ClientVersion;
-using UI.EventsController;
 using PlayFab.ClientModels;
 using AppSceneManagement;
 using UnityEngine.SceneManagement;
-using Centralized.Static;
 using Lanralio;
 using Platforms;
 using Inventory.Guildians.Commands;
@@ -153,7 +149,7 @@ namespace LoginCreate.Command
 
 		private void onFadeOutComplete()
 		{
-			AppContext.Container.GetRegisteredInstance<AppSceneController>().TransitionToSceneAdditive(Scenes.WORLD);
+			AppContext.Container.GetRegisteredInstance<AppSceneController>().TransitionToSceneAdditive(AppSceneConstants.WORLD);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using Inventory;
 using Inventory.Bundle;
 using Inventory.Chests;
 using Net.Services.Inventory;
-using UI.Screens.Head.Tooltips;
 using Player;
 using DIFramework;
 using System;

@@ -3,7 +3,6 @@ using Player;
 using Prestige;
 using System.Collections.Generic;
 using Tutorial;
-using UI.Screens.Head.Tooltips;
 using World;
 using World.Zones;
 using System;

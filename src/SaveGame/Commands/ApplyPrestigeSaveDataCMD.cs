@@ -1,5 +1,4 @@
 using DIFramework;
-using UI.Screens.Head.Tooltips;
 using World;
 using World.Zones;
 using Prestige;

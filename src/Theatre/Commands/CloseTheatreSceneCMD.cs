@@ -1,12 +1,9 @@
-using Analytics;
 using CoRoutine;
 using DIFramework;
-using Theatre.Tutorial;
 using UI;
 using UI.Hud;
 using UnityEngine;
 using AppSceneManagement;
-using UI.Hub;
 
 namespace Theatre.Commands
 {

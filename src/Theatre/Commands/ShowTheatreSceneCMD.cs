@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Analytics;
 using DG.Tweening;
 using DIFramework;
-using Theatre.Tutorial;
 using UI;
 using UI.Hud;
 using UnityEngine;

@@ -1,17 +1,9 @@
 using Inventory;
 using Inventory.BuffCards;
 using Inventory.Commands;
-using Inventory.Enums;
 using Player;
 using Sounds;
 using Theatre;
-using UI.SceneControl;
-using UI.SceneControl.Commands;
-using UI.Screens;
-using UI.Screens.Commands;
-using UI.Screens.Screens;
-using UI.Screens.Screens.BuffCardStore;
-using UI.Screens.Screens.InventoryWithBackPack;
 using UnityEngine;
 
 namespace Transmute.Commands

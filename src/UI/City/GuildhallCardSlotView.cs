@@ -1,5 +1,4 @@
 using System;
-using DataModels;
 using DIFramework;
 using Inventory.Guildians;
 using TMPro;

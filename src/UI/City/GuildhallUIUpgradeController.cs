@@ -123,7 +123,7 @@ namespace UI.City
             GuildhallUIUpgradeView.InputBlockerPopupContainer.SetActive(false);
             GuildhallUIUpgradeView.GoToStorePopupContainer.SetActive(false);
 
-            new ShowStoreUICMD(sendAnalytic: true).Execute();
+            new ShowStoreUICMD(true, true).Execute();
         }
 
         private void OnGildSpawnTimeToggled(bool isOn)

@@ -6,22 +6,16 @@ using Inventory.BuffCards;
 using Inventory.Bundle;
 using Inventory.Chests;
 using Inventory.Commands;
-using LowLevel.UI.Xform;
 using Net.Services.Daily;
 using Net.Services.Inventory;
 using Net.Services.Title;
 using Player;
-using Player.FavoriteDecks;
 using SaveGame;
 using System;
-using UI.Cards.Commands;
 using UI.Commands;
 using UI.Dailies.Commands;
-using UI.ResultsUI.Commands;
 using Utils;
 using DG.Tweening;
-using Utils.TweenAnimation.Commands;
-using Inventory.Artifacts;
 
 namespace UI.Dailies
 {

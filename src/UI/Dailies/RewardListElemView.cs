@@ -1,7 +1,6 @@
 using Currency;
 using System;
 using TMPro;
-using UI.Cards;
 using UI.Dailies.Commands;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,15 +2,12 @@ using CoRoutine;
 using DIFramework;
 using Inventory;
 using Inventory.BuffCards;
-using Inventory.Banners;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
 using UI.Commands;
-using UI.Cards;
-using UI.Cards.Commands;
 
 namespace UI.Dailies
 {

@@ -71,7 +71,7 @@ namespace UI.GuildianInfo
             this.onCompleteShow = onCompleteShow;
             guildianType = guildianItemModel.GuildianType;
             var guildianDetailsContainer = new GameObject(string.Format("{0}Details", guildianType));
-            guildianZoneViewFactory.Initialize(guildianDetailsContainer, guildianType);
+            guildianZoneViewFactory.Initialize(guildianDetailsContainer, guildianType, false);
             guildianZoneView = guildianDetailsContainer.GetComponent<GuildianZoneView>();
             guildianZoneView.transform.SetParent(GuildianZoneViewPosition.transform);
             guildianZoneView.gameObject.layer = LayerMask.NameToLayer("GuildianDetailsUIView");

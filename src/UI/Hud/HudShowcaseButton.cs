@@ -112,7 +112,7 @@ namespace UI.Hud
 
         private void onButtonClicked()
         {
-            new UI.Commands.ShowStoreUICMD(resetScroll:false, isShopTabSelected:false, showcaseItemID).Execute();
+            new UI.Commands.ShowStoreUICMD(false, false, showcaseItemID).Execute();
         }
 
         private void onPlayerInventoryItemAdded(Inventory.ItemModel itemModel)

@@ -156,7 +156,7 @@ namespace UI.Hud
 
         private void onDailyRewardsClicked()
         {
-            new ShowDailiesUICMD(true).Execute();
+            new ShowDailiesUICMD(true, null).Execute();
         }
         /// <summary>
         /// News stays closed before the CLOSE_CITY_17 step or when the stored title matches the

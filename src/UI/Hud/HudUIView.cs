@@ -1,9 +1,7 @@
 using Localization;
-using UI.Menu;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Core;
 using DIFramework;
 using Player;
 using System.Collections.Generic;
@@ -11,16 +9,9 @@ using World;
 using World.Zones.Quests;
 using World.Zones;
 using System.Collections;
-using Navigation;
 using Theatre;
-using Settings;
-using ExternalServices;
 using TMPro;
-using UI.Menu.Fullscreen;
-using DailyRewards;
 using System.Linq;
-using ScriptableObjects;
-using UI.Generic;
 using Utils;
 
 namespace UI.Hud

@@ -168,7 +168,7 @@ namespace UI.Quests
                     // truncated to an int.
                     questParameterValues[index].text = NumberUtils.GetSuffixedStringTime((int)(this.zoneTurnDispatcher.TurnDelaySec * value));
                 }
-                else if (fieldType == QuestParameter.Damage)
+                else if (fieldType == QuestParameter.Attack)
                 {
                     // Damage is shown as a range around value, e.g. value 100 with range 0.2 gives
                     // "80-120".

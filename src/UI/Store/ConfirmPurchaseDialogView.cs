@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Currency;
-using Platforms.PlatformStore;
+using static Platforms.PlatformStore;
 
 namespace UI.Store
 {

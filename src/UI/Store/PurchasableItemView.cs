@@ -1,7 +1,7 @@
 using System;
 using Currency;
 using Inventory;
-using Platforms.PlatformStore;
+using static Platforms.PlatformStore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -181,7 +181,7 @@ namespace UI.Store
 
             new UpdateAllBundlesExpiriesCMD(storeItems, null).Execute();
 
-            CurrencyData incomeCurrencyData = null;
+            Currency.CurrencyData incomeCurrencyData = null;
 
             for (int i = 0; i < storeItems.Count; i++)
             {

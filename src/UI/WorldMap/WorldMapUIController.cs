@@ -239,7 +239,7 @@ namespace UI.WorldMap
                 throw new Exception("Couldn't load WorldMapModel at path: " + path);
             }
 
-            worldMapUIView.ZoneListView.SetData(currentWorldMapModel, currentWorldModel, experimentalUI: true);
+            worldMapUIView.ZoneListView.SetData(currentWorldMapModel, currentWorldModel, intiallyLocked: true);
 
             // Unlocks zones for keys the player already holds. onItemAdded only covers keys picked
             // up after this point.

@@ -3,6 +3,7 @@ namespace UI.Zone
 	using System;
 	using System.Collections.Generic;
 	using DIFramework;
+	using AppContext = DIFramework.AppContext;
 	using Inventory.ZoneKeys;
 	using Net.Services.Inventory;
 	using Prestige;

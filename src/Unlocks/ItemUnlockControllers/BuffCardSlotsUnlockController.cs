@@ -3,6 +3,7 @@ namespace Unlocks.ItemUnlockControllers
 	using System;
 	using System.Collections.Generic;
 	using DIFramework;
+	using AppContext = DIFramework.AppContext;
 	using Inventory;
 	using Inventory.BuffCards;
 	using Net.Services.Inventory;

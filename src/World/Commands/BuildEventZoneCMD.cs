@@ -5,7 +5,6 @@ using Inventory;
 using Inventory.ZoneKeys;
 using Net.Services.Inventory;
 using Player;
-using Tweening;
 using UI.WorldMap.ZoneDetails;
 using UI.WorldMap.ZoneDetails.Pages.Prestige.Commands;
 using World.Zones.Guildhalls;
@@ -81,7 +80,7 @@ namespace World.Commands
 				//if zone is pre-built: set zero level for quest nodes;
 				//otherwise: set max level for quest nodes;
 				questNodeModel.CurrentQuestModel.SetLevelAndPrestigeMultipliersSet(
-					eventZoneBuildType == EventZoneBuildType.PreBuilt ? 0 : questNodeModel.CurrentQuestModel.MaxLevel, 
+					eventZoneBuildType == EventZoneBuildType.Minimum ? 0 : questNodeModel.CurrentQuestModel.MaxLevel, 
 					questNodeModel.ZonePrestigeMultipliersSet);
 			}
 
@@ -93,7 +92,7 @@ namespace World.Commands
              * 				   (In the ZoneDataCollection class, lower QuestNodeModels' zoneBasedIndex must belong to QuestNodes' prerequisites.)
             */
 
-			if (eventZoneBuildType == EventZoneBuildType.PreBuilt)
+			if (eventZoneBuildType == EventZoneBuildType.Minimum)
 			{
 				// Walks from the highest index down so a prerequisite raised here can itself raise
 				// its own prerequisites later in the loop; this relies on prerequisites always

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DIFramework;
-using Quests.Bonuses;
 using UnityEngine;
 using World.Zones;
 using World.Zones.Cities;

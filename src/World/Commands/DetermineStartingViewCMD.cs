@@ -2,7 +2,6 @@ using DIFramework;
 using Player;
 using Tutorial;
 using UI.Commands;
-using UI.WorldMap.Commands;
 
 namespace World.Commands
 {

@@ -56,7 +56,7 @@ namespace World.Commands
 
             SoundController.ClearMusicStack();
 
-            ZoneModel targetZoneModel = worldModel.GetZoneModelByID(targetZoneID);
+            World.Zones.ZoneModel targetZoneModel = worldModel.GetZoneModelByID(targetZoneID);
 
 			new LoadZoneViewCMD(targetZoneModel).Execute();
 

@@ -1,12 +1,9 @@
 using DIFramework;
 using Inventory.Guildians;
-using Menu;
-using Net.Services.Game;
 using Notifications;
 using UnityEngine;
 using Player;
 using UI.Commands;
-using UI.Notifications.Commands;
 using World.Zones;
 using Sounds;
 using World.Zones.Guildians;

@@ -1,7 +1,7 @@
 namespace GuildianRuins.Monolith.StarPoints
 {
     using DIFramework;
-    using Guildians;
+    using AppContext = DIFramework.AppContext;
     using Inventory;
     using Inventory.Guildians;
     using Net.Services.Inventory;

@@ -1,6 +1,5 @@
 namespace GuildianRuins.Monolith.StarPoints
 {
-    using Guildians;
     using UnityEngine;
 
     public class StarStatListView : MonoBehaviour

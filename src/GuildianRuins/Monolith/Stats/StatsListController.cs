@@ -1,6 +1,5 @@
 namespace GuildianRuins.Monolith.Stats
 {
-    using Guildians;
     using Inventory.Guildians;
     using Player;
     using System;

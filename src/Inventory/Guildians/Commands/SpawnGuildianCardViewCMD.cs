@@ -23,7 +23,7 @@ namespace Inventory.Guildians.Commands
         private Transform parent;
         private Action<ItemCardView, ItemModel> onCompleteHandler;
         private CoRoutineRunner coRoutineRunner;
-        private Localization.LocalizationController localizationController;
+        private global::Localization.LocalizationController localizationController;
 
         private readonly int GuildianConstantsZERO_BASED_ASCENSION_STATES_MAX_INDEX = GuildianItemConstants.ZERO_BASED_ASCENSION_STATES_MAX_INDEX;
 
@@ -40,7 +40,7 @@ namespace Inventory.Guildians.Commands
             this.onCompleteHandler = onCompleteHandler;
 
             coRoutineRunner = AppContext.Container.GetRegisteredInstance<CoRoutineRunner>();
-            localizationController = AppContext.Container.GetRegisteredInstance<Localization.LocalizationController>();
+            localizationController = AppContext.Container.GetRegisteredInstance<global::Localization.LocalizationController>();
         }
 
         public void Execute()

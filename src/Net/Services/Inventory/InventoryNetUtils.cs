@@ -4,7 +4,6 @@ using Inventory.BuffCards;
 using Inventory.Chests;
 using Inventory.Guildians;
 using Inventory.ZoneKeys;
-using Inventory.StarPoints;
 using Inventory.Bundle;
 using PlayFab.ClientModels;
 using PlayFab.Json;

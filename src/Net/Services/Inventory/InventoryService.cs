@@ -9,7 +9,6 @@ using PlayFab.Json;
 using System.ComponentModel;
 using Inventory;
 using Platforms;
-using ISocialNetworking;
 using UniRx;
 
 namespace Net.Services.Inventory

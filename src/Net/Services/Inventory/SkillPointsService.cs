@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
-using Defs;
 using UpdateDispatch;
-using Current;
 using Net.Connection;
 using PlayFab.ClientModels;
 using PlayFab;
-using Game.Dispatcher;
 
 namespace Net.Services.Inventory
 {

@@ -2,7 +2,6 @@ using PlayFab.ClientModels;
 using Net.Connection;
 using System;
 
-using Net.Utils;
 using System.Diagnostics;
 
 namespace Net.Services.Title

@@ -9,7 +9,6 @@ using SaveGame;
 using System;
 using System.Collections.Generic;
 using UI.Store;
-using UI.Utils;
 using UnityEngine;
 using Utils;
 

@@ -3,7 +3,7 @@ using DIFramework;
 using Inventory;
 using Inventory.Bundle;
 using Inventory.Commands;
-using Platforms.PlatformStore;
+using static Platforms.PlatformStore;
 using Player;
 using UI.Store;
 using UnityEngine;

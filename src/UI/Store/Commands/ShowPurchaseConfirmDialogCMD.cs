@@ -3,7 +3,6 @@ using Inventory;
 using Player;
 using System;
 using UI.Store;
-using UI.Utils;
 using UnityEngine;
 using Utils;
 

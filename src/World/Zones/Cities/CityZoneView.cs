@@ -1,4 +1,3 @@
-using CommandProcessor;
 using System;
 using UnityEngine;
 using World.Zones.Guildhalls;

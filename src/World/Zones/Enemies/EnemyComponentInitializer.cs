@@ -4,6 +4,7 @@ namespace World.Zones.Enemies {
 	using AnimatedTexAtlas;
 	using UpdateDispatch;
 	using DIFramework;
+	using AppContext = DIFramework.AppContext;
 
 	/// <summary>
 	/// Owns one atlas controller and the four animation clips for a single enemy ID, shared by

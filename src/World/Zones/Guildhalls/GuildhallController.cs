@@ -1,14 +1,11 @@
 namespace World.Zones.Guildhalls {
 	using Utils;
-	using Utils.Tweening;
 	using UnityEngine;
 	using System;
 	using DIFramework;
-	using UIComponents;
+	using AppContext = DIFramework.AppContext;
 	using Inventory.Cards.Guildians.Abilities;
 	using Inventory.Guildians;
-	using DataServices.UserPreferences;
-	using Audio.Sound.Sources.Global;
 	using TurnBased;
 	using World.Commands;
 	using World.Zones.Guildians;
@@ -123,7 +120,7 @@ namespace World.Zones.Guildhalls {
 		}
 
 		private void UpdateAndShowAllViews() {
-			updateAndShowGuildhallMesh(currentGuildianItemModel != null ? currentGuildianItemModel.GuildianType : GuildianType.None);
+			updateAndShowGuildhallMesh(currentGuildianItemModel != null ? currentGuildianItemModel.GuildianType : GuildianType.All);
 			ShowAndUpdateGuildhallDataView();
 		}
 

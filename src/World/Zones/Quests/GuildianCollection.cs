@@ -1,4 +1,3 @@
-using Exceptions;
 using Inventory.Cards.Guildians.Abilities;
 using Inventory.Guildians;
 using UnityEngine;

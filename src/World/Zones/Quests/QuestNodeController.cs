@@ -2,15 +2,12 @@ using DIFramework;
 using Inventory.Buffs;
 using Inventory.Guildians;
 using Player;
-using Segment.Zones;
 using System;
 using TurnBased;
 using UI.Commands;
-using UI.Screens.Modals;
 using UnityEngine;
 using Utils;
 using World.Commands;
-using World.Player;
 using World.Zones.Guildians;
 using World.Zones.Quests.QuestAbilities;
 
@@ -277,7 +274,7 @@ namespace World.Zones.Quests
 			{
 				// The level goes back to 0 on the removed quest, so its prestige multipliers do
 				// not carry into later use.
-				previousQuestModel.SetLevelAndPrestigeMultipliersSet(level: 0, QuestNodeModel.ZonePrestigeMultipliersSet);
+				previousQuestModel.SetLevelAndPrestigeMultipliersSet(newLevel: 0, QuestNodeModel.ZonePrestigeMultipliersSet);
 			}
 
 			QuestAbilitiesTurnController.UpdateQuestAbilityControllers(currentQuestModelQuickReference, GuildianCollection);

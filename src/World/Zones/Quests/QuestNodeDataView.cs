@@ -1,6 +1,5 @@
 using DIFramework;
 using System;
-using ThemeSys;
 using TMPro;
 using UnityEngine;
 using Utils;

@@ -118,7 +118,7 @@ namespace World.Zones.Quests.QuestTypeData {
             var guildianHealth = totalEffectAmount * (1f + NextRandomRangeRatio());
             // Defense above the hit gives 0 damage, never negative damage.
             var guildianDamage = guildianDefense > guildianHealth ? 0 : guildianHealth - guildianDefense;
-            return guildianZoneController.ApplyDamage(guildianDamage, playerLevel);
+            return guildianZoneController.ApplyDamage(guildianDamage, playerLevel, false);
         }
 
         private float NextRandomRangeRatio() {

@@ -103,7 +103,7 @@ namespace World.Zones.Quests.QuestTypeData {
             var guildianHealth = totalEffectAmount * (1f + NextRandomRangeRatio());
             // Damage is never negative.
             var guildianDamage = guildianDefense > guildianHealth ? 0 : guildianHealth - guildianDefense;
-            return guildianZoneController.ApplyDamage(guildianDamage, playerLevel);
+            return guildianZoneController.ApplyDamage(guildianDamage, playerLevel, false);
         }
 
         private float NextRandomRangeRatio() {

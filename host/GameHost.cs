@@ -1,0 +1,123 @@
+// The host's loop and commands: `wait SECONDS` runs frames, `show` prints the active objects with
+// their texts and buttons, `click NAME` presses the active Button whose object name or path ends
+// with NAME, `type NAME TEXT` sets an input field, `key NAME` presses a key or axis (such as
+// Back) for one frame, `quit` ends.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class GameHost
+	{
+		public const float FrameSeconds = 0.1f;
+
+		private readonly TextWriter output;
+
+		public GameHost(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		public bool Quit { get; private set; }
+
+		/// <summary>Loads the Boot scene, as Unity does at launch, and runs its first frame.</summary>
+		public void Start()
+		{
+			SceneManager.sceneLoaded += (scene, mode) => SceneBuilder.Build(scene.name);
+			SceneManager.LoadScene(SceneBuilder.BOOT);
+			Engine.Frame(FrameSeconds);
+		}
+
+		public void Wait(float seconds)
+		{
+			Engine.Run(seconds, FrameSeconds);
+		}
+
+		public void Execute(string line)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0 || parts[0].StartsWith("#")) return;
+			try
+			{
+				switch (parts[0])
+				{
+					case "wait": Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
+					case "show": output.Write(Show()); break;
+					case "click": Click(parts[1]); break;
+					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
+					case "quit": Quit = true; break;
+					default: output.WriteLine("unknown command: " + parts[0]); break;
+				}
+			}
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is InvalidOperationException)
+			{
+				output.WriteLine("! " + e.Message);
+			}
+			Quit |= Application.QuitRequested;
+		}
+
+		/// <summary>The loaded scenes and, under each, the active objects that show a text or a control.</summary>
+		public string Show()
+		{
+			var text = new StringBuilder();
+			foreach (var group in Engine.LiveObjects().Where(g => g.activeInHierarchy).GroupBy(g => g.scene.name ?? ""))
+			{
+				text.AppendLine("[" + group.Key + "]");
+				foreach (GameObject go in group)
+				{
+					string details = Describe(go);
+					if (details.Length > 0) text.AppendLine("  " + PathOf(go) + details);
+				}
+			}
+			return text.ToString();
+		}
+
+		public void Click(string name)
+		{
+			Button button = Find<Button>(name).FirstOrDefault(b => b.interactable);
+			if (button == null) throw new InvalidOperationException("no active button " + name);
+			button.onClick.Invoke();
+			Engine.Frame(FrameSeconds);
+		}
+
+		public void Type(string name, string value)
+		{
+			InputField field = Find<InputField>(name).FirstOrDefault();
+			if (field == null) throw new InvalidOperationException("no active input field " + name);
+			field.text = value;
+			Engine.Frame(FrameSeconds);
+		}
+
+		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : Component
+		{
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+				.Select(g => g.GetComponent<T>()).Where(c => c != null);
+		}
+
+		private static string Describe(GameObject go)
+		{
+			var parts = new StringBuilder();
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is Button b) parts.Append(b.interactable ? " [button]" : " [button, disabled]");
+				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text + "\"");
+				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text + "\"");
+				else if (c is InputField f) parts.Append(" [input \"" + f.text + "\"]");
+				else if (c is Toggle tg) parts.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
+			}
+			return parts.ToString();
+		}
+
+		private static string PathOf(GameObject go)
+		{
+			return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+		}
+	}
+}

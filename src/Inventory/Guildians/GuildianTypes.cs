@@ -1,0 +1,10 @@
+namespace Inventory.Guildians
+{
+	public static class GuildianTypes
+	{
+		/// <summary>
+		/// The guildian the card collection opens on by default.
+		/// </summary>
+		public const GuildianType LUKEY_THE_LEUCORRHUS = GuildianType.Knight;
+	}
+}

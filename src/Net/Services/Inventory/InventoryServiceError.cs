@@ -1,0 +1,8 @@
+namespace Net.Services.Inventory
+{
+	public enum InventoryServiceError
+	{
+		GetCatalogInvalidParams,
+		GetInventoryInvalidParams,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Net.Services.Inventory
+{
+	public enum VaultServiceError
+	{
+		InternalServerError,
+		ContainerNotOwned,
+		VaultContainerNotFound,
+		ChestMeltingFailed,
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for the MasterAudio plugin (DarkTonic.MasterAudio): its static API as the game uses it
+// (bus mute/unmute, playlist volume and clip, one-shot and held sounds). Nothing is heard; it
+// keeps what it is told (muted buses, playlist volume, current playlist clip, sounds played and
+// sounds still playing) and answers from it. Forgets everything when the engine is reset.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace DarkTonic.MasterAudio
+{
+	public static class MasterAudio
+	{
+		private static readonly HashSet<string> mutedBuses = new HashSet<string>();
+		private static readonly List<string> soundsPlayed = new List<string>();
+		private static readonly List<SoundGroupVariation> playing = new List<SoundGroupVariation>();
+
+		static MasterAudio()
+		{
+			Engine.Resetting += () =>
+			{
+				mutedBuses.Clear();
+				soundsPlayed.Clear();
+				playing.Clear();
+				PlaylistVolume = 1f;
+				PlaylistClip = null;
+			};
+		}
+
+		/// <summary>Stand-in only: the playlist volume last faded to.</summary>
+		public static float PlaylistVolume { get; private set; } = 1f;
+
+		/// <summary>Stand-in only: the playlist clip last triggered.</summary>
+		public static string PlaylistClip { get; private set; }
+
+		/// <summary>Stand-in only: every sound started, oldest first.</summary>
+		public static IReadOnlyList<string> SoundsPlayed { get { return soundsPlayed; } }
+
+		/// <summary>Stand-in only: sounds started with PlaySound and not stopped yet.</summary>
+		public static IReadOnlyList<string> SoundsPlaying { get { return playing.Select(v => v.SoundName).ToList(); } }
+
+		/// <summary>Stand-in only.</summary>
+		public static bool IsBusMuted(string busName) { return mutedBuses.Contains(busName); }
+
+		public static void MuteBus(string busName) { mutedBuses.Add(busName); }
+
+		public static void UnmuteBus(string busName, bool checkMute) { mutedBuses.Remove(busName); }
+
+		public static void FadePlaylistToVolume(float targetVolume, float fadeTime) { PlaylistVolume = targetVolume; }
+
+		public static bool TriggerPlaylistClip(string clipName)
+		{
+			PlaylistClip = clipName;
+			return true;
+		}
+
+		public static bool PlaySoundAndForget(string soundName)
+		{
+			soundsPlayed.Add(soundName);
+			return true;
+		}
+
+		public static PlaySoundResult PlaySound(string soundName)
+		{
+			soundsPlayed.Add(soundName);
+			var variation = new SoundGroupVariation(soundName);
+			playing.Add(variation);
+			return new PlaySoundResult(variation);
+		}
+
+		internal static void Stopped(SoundGroupVariation variation) { playing.Remove(variation); }
+	}
+
+	public class PlaySoundResult
+	{
+		internal PlaySoundResult(SoundGroupVariation variation) { ActingVariation = variation; }
+
+		public SoundGroupVariation ActingVariation { get; }
+	}
+
+	public class SoundGroupVariation
+	{
+		internal SoundGroupVariation(string soundName) { SoundName = soundName; }
+
+		internal string SoundName { get; }
+
+		public void Stop(bool stopEndDetection) { MasterAudio.Stopped(this); }
+	}
+}
