@@ -29,6 +29,7 @@ namespace Host
 		/// <summary>Loads the Boot scene, as Unity does at launch, and runs its first frame.</summary>
 		public void Start()
 		{
+			SceneBuilder.DeclarePrefabContents();
 			SceneManager.sceneLoaded += (scene, mode) => SceneBuilder.Build(scene.name);
 			SceneManager.LoadScene(SceneBuilder.BOOT);
 			Engine.Frame(FrameSeconds);

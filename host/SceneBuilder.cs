@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using AppSceneManagement;
 using Boot;
 using LoginCreate;
+using Localization;
+using TMPro;
 using UnityEngine;
 using World;
 
@@ -25,6 +27,12 @@ namespace Host
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
 		};
+
+		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
+		public static void DeclarePrefabContents()
+		{
+			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
+		}
 
 		public static void Build(string sceneName)
 		{

@@ -40,6 +40,12 @@ namespace UnityEngine
 
 		internal static bool BuildingAsset { get; set; }
 
+		/// <summary>
+		/// Stand-in only: the components that an object made from an asset carries beside a
+		/// component of the key type, as the game's prefabs and scenes hold them (the host fills it).
+		/// </summary>
+		public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
+
 		/// <summary>Advances one frame of simulated time.</summary>
 		public static void Frame(float seconds)
 		{

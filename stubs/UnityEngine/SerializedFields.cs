@@ -39,6 +39,10 @@ namespace UnityEngine
 			depths.Remove(c);
 			if (IsEngineType(c.GetType())) return;
 			if (LooksUi(c.GetType())) c.gameObject.AddComponent(typeof(RectTransform));
+			foreach (var companions in Engine.Companions.Where(p => p.Key.IsInstanceOfType(c)))
+			{
+				foreach (Type t in companions.Value) if (c.gameObject.GetComponent(t) == null) c.gameObject.AddComponent(t);
+			}
 			FillFields(c, c.GetType(), c.gameObject, depth);
 		}
 
