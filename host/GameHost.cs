@@ -108,8 +108,8 @@ namespace Host
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				if (c is Button b) parts.Append(b.interactable ? " [button]" : " [button, disabled]");
-				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text + "\"");
-				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text + "\"");
+				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text.Replace("\n", "\\n") + "\"");
+				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text.Replace("\n", "\\n") + "\"");
 				else if (c is InputField f) parts.Append(" [input \"" + f.text + "\"]");
 				else if (c is Toggle tg) parts.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
 			}

@@ -57,6 +57,7 @@ namespace LoginCreate.Command
 
 		private void onFadeInComplete()
 		{
+			AppContext.Container.GetRegisteredInstance<CoRoutineRunner>().StartCoroutine(showForceLoginAfterDelay());
 			platform.Login(onLoginCompleted, onLoginFailed);
 		}
 
