@@ -46,6 +46,12 @@ namespace UnityEngine
 		/// </summary>
 		public static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>();
 
+		/// <summary>
+		/// Stand-in only: how the game's prefabs arrange the objects around a component of the key
+		/// type, applied to a prefab after its serialized fields are filled (the host fills it).
+		/// </summary>
+		public static readonly Dictionary<Type, Action<Component>> Shapes = new Dictionary<Type, Action<Component>>();
+
 		/// <summary>Advances one frame of simulated time.</summary>
 		public static void Frame(float seconds)
 		{

@@ -2,7 +2,7 @@
 // folder beside the program (src/Resources, copied to the output): a ScriptableObject asset is
 // JSON of its serialized fields, a TextAsset is a text file. A component type is a prefab made
 // from an asset; art (sprites, textures, materials, meshes, sounds, models) is a blank
-// placeholder named after its path.
+// placeholder named after its path (a model: a GameObject with a MeshFilter and a MeshRenderer).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -85,6 +85,12 @@ namespace UnityEngine
 				Engine.Build(() =>
 				{
 					prefab = new GameObject(name);
+					// A GameObject or a renderer loaded from Resources is a model: its mesh and renderer.
+					if (type == typeof(GameObject) || typeof(Renderer).IsAssignableFrom(type))
+					{
+						prefab.AddComponent<MeshFilter>();
+						prefab.AddComponent<MeshRenderer>();
+					}
 					if (type != typeof(GameObject) && prefab.GetComponent(type) == null) prefab.AddComponent(type);
 				}, true);
 				return type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);

@@ -44,6 +44,7 @@ namespace UnityEngine
 				foreach (Type t in companions.Value) if (c.gameObject.GetComponent(t) == null) c.gameObject.AddComponent(t);
 			}
 			FillFields(c, c.GetType(), c.gameObject, depth);
+			if (c.gameObject.isAsset) foreach (var shape in Engine.Shapes.Where(p => p.Key.IsInstanceOfType(c))) shape.Value(c);
 		}
 
 		private static void FillFields(object target, Type type, GameObject owner, int depth)
