@@ -1,13 +1,15 @@
 // The host's loop and commands: `wait SECONDS` runs frames, `show` prints the active objects with
-// their texts and buttons, `click NAME` presses the active Button whose object name or path ends
-// with NAME, `type NAME TEXT` sets an input field, `key NAME` presses a key or axis (such as
-// Back) for one frame, `quit` ends.
+// their texts and buttons, `click NAME` presses the active Button (or touches the object that
+// takes pointer events, shown as [touch]) whose object name or path ends with NAME, `type NAME
+// TEXT` sets an input field, `key NAME` presses a key or axis (such as Back) for one frame,
+// `quit` ends.
 using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -83,8 +85,15 @@ namespace Host
 		public void Click(string name)
 		{
 			Button button = Find<Button>(name).FirstOrDefault(b => b.interactable);
-			if (button == null) throw new InvalidOperationException("no active button " + name);
-			button.onClick.Invoke();
+			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).FirstOrDefault() : null;
+			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);
+			if (button != null) button.onClick.Invoke();
+			else
+			{
+				// A touch on an object that takes pointer events, such as a quest node in a zone.
+				(pressable as IPointerDownHandler)?.OnPointerDown(new PointerEventData());
+				pressable.OnPointerUp(new PointerEventData());
+			}
 			Engine.Frame(FrameSeconds);
 		}
 
@@ -96,7 +105,7 @@ namespace Host
 			Engine.Frame(FrameSeconds);
 		}
 
-		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : Component
+		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : class
 		{
 			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
 				.Select(g => g.GetComponent<T>()).Where(c => c != null);
@@ -108,6 +117,7 @@ namespace Host
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				if (c is Button b) parts.Append(b.interactable ? " [button]" : " [button, disabled]");
+				else if (c is IPointerUpHandler && go.GetComponent<Button>() == null) parts.Append(" [touch]");
 				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text + "\"");
 				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text + "\"");
 				else if (c is InputField f) parts.Append(" [input \"" + f.text + "\"]");

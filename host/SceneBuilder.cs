@@ -32,12 +32,14 @@ namespace Host
 		public static void DeclarePrefabContents()
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
+			ZonePrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)
 		{
 			Action build;
-			if (!scenes.TryGetValue(sceneName, out build)) throw new InvalidOperationException("The host has no scene named " + sceneName);
+			if (ZoneScenes.IsZone(sceneName)) build = () => ZoneScenes.Build(sceneName);
+			else if (!scenes.TryGetValue(sceneName, out build)) throw new InvalidOperationException("The host has no scene named " + sceneName);
 			Engine.Build(build);
 		}
 

@@ -1,0 +1,102 @@
+// How the prefabs shown while a zone is visible (the HUD, the zone panel, the quest panel) arrange
+// their objects and which texts and icons they hold, as Unity's prefab files would; the stand-in
+// fills the rest of their serialized fields.
+using System;
+using System.Linq;
+using System.Reflection;
+using Localization;
+using TMPro;
+using UI.Hud;
+using UI.Quests;
+using UI.Zone;
+using UnityEngine;
+using UnityEngine.UI;
+using World.Zones.Quests;
+
+namespace Host
+{
+	public static class ZonePrefabs
+	{
+		private const int QUEST_STAT_SLOTS = 5;
+
+		public static void Declare()
+		{
+			Engine.Shapes[typeof(HudUIView)] = c =>
+			{
+				var hud = (HudUIView)c;
+				// Each count text sits on its own badge, which the view hides when the count is zero.
+				foreach (Component text in new Component[] { hud.ChestsWaitingText, hud.MapChestsWaitingText, hud.SkillPointsText })
+				{
+					Move(text, Holder(text.name + "Badge", text.transform.parent));
+				}
+				Move(hud.CloseNewsButton, hud.NewsPanel.transform);
+				Move(hud.closeApologyContainerButton, hud.ApologyContainer.transform);
+				hud.BuyMultipleButtonNumberText.Token = "hudview.buymultiple.number";
+			};
+			Engine.Shapes[typeof(ZoneUIView)] = c =>
+			{
+				var zone = (ZoneUIView)c;
+				Move(zone.PrestigeDifficultyText, zone.PrestigeDifficultyContainer.transform);
+				zone.GoldGenRateText.Token = "zoneuiview.goldgenrate";
+				zone.XPGenRateText.Token = "zoneuiview.xpgenrate";
+			};
+			Engine.Shapes[typeof(QuestUIView)] = c =>
+			{
+				var quest = (QuestUIView)c;
+				// Icons in enum order: by quest type from Battle on, by quest parameter from Attack on.
+				quest.QuestTypeToIcon = Enum.GetValues(typeof(QuestType)).Cast<QuestType>().Where(t => t != QuestType.All)
+					.Select(t => new QuestTypeToSpritePair { QuestType = t, QuestTypeIcon = Icon("questtype_" + t) }).ToArray();
+				quest.QuestParametertoSpritePair = Enum.GetValues(typeof(QuestParameter)).Cast<QuestParameter>().Where(p => p != QuestParameter.None)
+					.Select(p => new QuestParameterToSpritePair { QuestParameter = p, QuestParametersIcon = Icon("questparameter_" + p) }).ToArray();
+			};
+			Engine.Shapes[typeof(QuestUIUpgradeView)] = c => Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
+			Engine.Shapes[typeof(QuestUIPurchaseView)] = c =>
+			{
+				// The base select button is itself the button that buys its quest.
+				var button = Get<SelectQuestButton>(c, "selectQuestButtonBase");
+				button.selectQuestButton = button.GetComponent<Button>();
+			};
+			Engine.Shapes[typeof(SelectQuestButton)] = c =>
+			{
+				// Each stat slot holds an icon and a value; the button hides the slots it does not use.
+				Transform[] slots = Enumerable.Range(0, QUEST_STAT_SLOTS).Select(i => Holder("Stat" + i, c.transform)).ToArray();
+				Set(c, "questParameterIcons", slots.Select(s => Under<Image>(s, "Icon")).ToArray());
+				Set(c, "questParameterValues", slots.Select(s => Under<TextMeshProUGUI>(s, "Value")).ToArray());
+			};
+		}
+
+		private static Sprite Icon(string name)
+		{
+			return Resources.Load<Sprite>("UI/Icons/" + name);
+		}
+
+		private static T Get<T>(Component owner, string field)
+		{
+			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		private static void Set(Component owner, string field, object value)
+		{
+			owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+		}
+
+		private static Transform Holder(string name, Transform parent)
+		{
+			Transform holder = new GameObject(name, typeof(RectTransform)).transform;
+			holder.SetParent(parent, false);
+			return holder;
+		}
+
+		private static T Under<T>(Transform parent, string name) where T : Component
+		{
+			T child = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
+			child.transform.SetParent(parent, false);
+			return child;
+		}
+
+		private static void Move(Component child, Transform parent)
+		{
+			child.transform.SetParent(parent, false);
+		}
+	}
+}
