@@ -42,7 +42,7 @@ namespace UI.Commands
 
 					for (int j = 0; j < currentQuestNodeModel.QuestNodePrereqModels.Length; j++)
 					{
-						QuestNodePrereqModel questNodePreqModel = currentQuestNodeModel.QuestNodePrereqModels[j];
+						ref QuestNodePrereqModel questNodePreqModel = ref currentQuestNodeModel.QuestNodePrereqModels[j];
 
 						// Only prerequisites pointing at the updated node are re-tested; once met
 						// they stay met, so a later level drop does not undo them.
