@@ -43,12 +43,12 @@ namespace Host
 			Engine.Build(build);
 		}
 
-		private static T New<T>(string name) where T : Component
+		internal static T New<T>(string name) where T : Component
 		{
 			return new GameObject(name).AddComponent<T>();
 		}
 
-		private static T Under<T>(Component parent, string name) where T : Component
+		internal static T Under<T>(Component parent, string name) where T : Component
 		{
 			T child = New<T>(name);
 			child.transform.SetParent(parent.transform, false);

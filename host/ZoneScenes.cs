@@ -12,10 +12,11 @@ using World.Zones.Cities;
 using World.Zones.Guildhalls;
 using World.Zones.Quests;
 using ZENDARIX.BlobShadows;
+using static Host.SceneBuilder;
 
 namespace Host
 {
-	public static class ZoneScenes
+	internal static class ZoneScenes
 	{
 		public static bool IsZone(string sceneName)
 		{
@@ -56,7 +57,7 @@ namespace Host
 				CityZoneView city = Under<CityZoneView>(canvas, cityModel.ID);
 				city.transform.localPosition = new Vector3(-40f, 0f, -30f * i);
 				Under<MeshFilter>(city, CityZoneView.MESH_TRANSFORM_NAME).gameObject.AddComponent<MeshRenderer>();
-				city.GuildhallZoneViews = cityModel.GuildhallModels.Select((g, j) => Guildhall(city, j)).ToArray();
+				city.GuildhallZoneViews = cityModel.GuildhallModels.Select((guildhall, j) => Guildhall(city, j)).ToArray();
 				city.QuestNodeZoneViews = cityModel.QuestNodeModels.Select(n => questNodeViews[n.ZoneBasedIndex]).ToArray();
 			}
 		}
@@ -66,18 +67,6 @@ namespace Host
 			GuildhallZoneView view = Under<GuildhallZoneView>(city.GuildHallsContainer, "Guildhall" + index);
 			view.transform.localPosition = new Vector3(-15f, 0f, 10f * index);
 			return view;
-		}
-
-		private static T New<T>(string name) where T : Component
-		{
-			return new GameObject(name).AddComponent<T>();
-		}
-
-		private static T Under<T>(Component parent, string name) where T : Component
-		{
-			T child = New<T>(name);
-			child.transform.SetParent(parent.transform, false);
-			return child;
 		}
 	}
 }
