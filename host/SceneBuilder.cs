@@ -32,21 +32,23 @@ namespace Host
 		public static void DeclarePrefabContents()
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
+			ZonePrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)
 		{
 			Action build;
-			if (!scenes.TryGetValue(sceneName, out build)) throw new InvalidOperationException("The host has no scene named " + sceneName);
+			if (ZoneScenes.IsZone(sceneName)) build = () => ZoneScenes.Build(sceneName);
+			else if (!scenes.TryGetValue(sceneName, out build)) throw new InvalidOperationException("The host has no scene named " + sceneName);
 			Engine.Build(build);
 		}
 
-		private static T New<T>(string name) where T : Component
+		internal static T New<T>(string name) where T : Component
 		{
 			return new GameObject(name).AddComponent<T>();
 		}
 
-		private static T Under<T>(Component parent, string name) where T : Component
+		internal static T Under<T>(Component parent, string name) where T : Component
 		{
 			T child = New<T>(name);
 			child.transform.SetParent(parent.transform, false);
