@@ -47,9 +47,9 @@ namespace UnityEngine.UI
 		{
 			var found = parent.Find(name) as RectTransform;
 			if (found != null) return found;
-			var go = new GameObject(name);
-			go.transform.SetParent(parent, false);
-			return (RectTransform)go.transform;
+			var rect = (RectTransform)new GameObject(name).AddComponent(typeof(RectTransform));
+			rect.SetParent(parent, false);
+			return rect;
 		}
 	}
 
