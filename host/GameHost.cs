@@ -1,6 +1,6 @@
 // The host's loop and commands: `wait SECONDS` runs frames, `show` prints the active objects with
-// their texts and buttons, `click NAME` presses the active Button (or touches the object that
-// takes pointer events, shown as [touch]) whose object name or path ends with NAME, `type NAME
+// their texts and buttons, `click NAME [N]` presses the active Button (or touches the object that
+// takes pointer events, shown as [touch]) whose object name or path ends with NAME (the Nth), `type NAME
 // TEXT` sets an input field, `key NAME` presses a key or axis (such as Back) for one frame,
 // `quit` ends.
 using System;
@@ -52,7 +52,7 @@ namespace Host
 				{
 					case "wait": Wait(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
 					case "show": output.Write(Show()); break;
-					case "click": Click(parts[1]); break;
+					case "click": Click(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 1); break;
 					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
 					case "quit": Quit = true; break;
@@ -82,10 +82,11 @@ namespace Host
 			return text.ToString();
 		}
 
-		public void Click(string name)
+		/// <summary>Presses the nth (from 1, in the order `show` lists them) such button, for a list whose entries share a name.</summary>
+		public void Click(string name, int nth = 1)
 		{
-			Button button = Find<Button>(name).FirstOrDefault(b => b.interactable);
-			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).FirstOrDefault() : null;
+			Button button = Find<Button>(name).Where(b => b.interactable).Skip(nth - 1).FirstOrDefault();
+			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).Skip(nth - 1).FirstOrDefault() : null;
 			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);
 			if (button != null) button.onClick.Invoke();
 			else
