@@ -84,6 +84,8 @@ namespace Host
 
 		public void Click(string name)
 		{
+			// Unity delivers no input while the game has switched its EventSystem off (a camera tween).
+			if (EventSystem.current == null && Engine.LiveObjects().Any(g => g.GetComponent<EventSystem>() != null)) throw new InvalidOperationException("input is off for now (EventSystem disabled); wait and retry");
 			Button button = Find<Button>(name).FirstOrDefault(b => b.interactable);
 			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).FirstOrDefault() : null;
 			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);

@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Inventory.Chests;
 using Localization;
 using TMPro;
 using UI.Hud;
@@ -11,6 +12,7 @@ using UI.Quests;
 using UI.Zone;
 using UnityEngine;
 using UnityEngine.UI;
+using World.Zones.Chests;
 using World.Zones.Quests;
 
 namespace Host
@@ -48,6 +50,12 @@ namespace Host
 					.Select(t => new QuestTypeToSpritePair { QuestType = t, QuestTypeIcon = Icon("questtype_" + t) }).ToArray();
 				quest.QuestParametertoSpritePair = Enum.GetValues(typeof(QuestParameter)).Cast<QuestParameter>().Where(p => p != QuestParameter.None)
 					.Select(p => new QuestParameterToSpritePair { QuestParameter = p, QuestParametersIcon = Icon("questparameter_" + p) }).ToArray();
+			};
+			// A chest is a model; the one thrown onto a zone ("Chests/chestN_zone") also animates there.
+			Engine.Companions[typeof(ChestView)] = new[] { typeof(MeshFilter) };
+			Engine.Shapes[typeof(ChestView)] = c =>
+			{
+				if (c.name.EndsWith("_zone")) c.gameObject.AddComponent<ChestZoneViewAnimation>();
 			};
 			Engine.Shapes[typeof(QuestUIUpgradeView)] = c => Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
 			Engine.Shapes[typeof(QuestUIPurchaseView)] = c =>

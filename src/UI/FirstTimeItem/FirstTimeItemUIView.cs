@@ -89,7 +89,7 @@ namespace UI.FirstTimeItem
 			var localItemPosition = view.transform.localPosition;
 			// Shifts the model down by its mesh centre so it sits centred in its slot. It assumes
 			// a MeshFilter exists in the children.
-			localItemPosition.y -= view.GetComponentInChildren<MeshFilter>().mesh.bounds.center.y;
+			localItemPosition.y -= view.GetComponentInChildren<MeshFilter>(true).mesh.bounds.center.y;
 			view.transform.localPosition = localItemPosition;
 		}
 
