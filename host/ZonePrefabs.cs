@@ -7,6 +7,7 @@ using System.Reflection;
 using Inventory.Chests;
 using Localization;
 using TMPro;
+using UI.City;
 using UI.Hud;
 using UI.Quests;
 using UI.Zone;
@@ -57,7 +58,35 @@ namespace Host
 			{
 				if (c.name.EndsWith("_zone")) c.gameObject.AddComponent<ChestZoneViewAnimation>();
 			};
-			Engine.Shapes[typeof(QuestUIUpgradeView)] = c => Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
+			Engine.Shapes[typeof(QuestUIUpgradeView)] = c =>
+			{
+				var upgrade = (QuestUIUpgradeView)c;
+				Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
+				// A special quest's level slider, its label and confirm button show together.
+				Transform slider = Get<GameObject>(c, "questSpecialSliderGameObject").transform;
+				foreach (Component part in new Component[] { upgrade.QuestSpecialSlider, upgrade.QuestSpecialText, upgrade.QuestSpecialConfirmButton }) Move(part, slider);
+			};
+			Engine.Shapes[typeof(GuildhallUIUpgradeView)] = c =>
+			{
+				var upgrade = (GuildhallUIUpgradeView)c;
+				// Each gilding popup holds its own buttons.
+				Move(upgrade.ConfirmPurchaseGildingButton, upgrade.ConfirmPopupContainer.transform);
+				Move(Get<Button>(c, "CloseConfirmPopupButton"), upgrade.ConfirmPopupContainer.transform);
+				Move(upgrade.GoToStoreButton, upgrade.GoToStorePopupContainer.transform);
+				Move(Get<Button>(c, "CloseStorePopupButton"), upgrade.GoToStorePopupContainer.transform);
+				// The unlock button and the capacity toggle carry their labels.
+				var unlockText = Get<LocalizedTextBase>(c, "unlockGildingLocalizedText");
+				unlockText.Token = "cityuiview.guildhalluiupgradeview.unlockgilding";
+				Move(unlockText, upgrade.UnlockGildingBonusesButton.transform);
+				var capacityText = Get<LocalizedTextBase>(c, "gildMaxCapacityLocalizedText");
+				capacityText.Token = "cityuiview.guildhalluiupgradeview.gildmaxcapacity";
+				Move(capacityText, upgrade.GildMaxCapacityToggle.transform);
+			};
+			Engine.Shapes[typeof(QuestUILockedView)] = c =>
+			{
+				// One entry for each prerequisite that a locked node can list.
+				((QuestUILockedView)c).unlockQuestViews = Enumerable.Range(0, 3).Select(i => Under<UnlockQuestView>(c.transform, "UnlockQuest" + i)).ToArray();
+			};
 			Engine.Shapes[typeof(QuestUIPurchaseView)] = c =>
 			{
 				// The base select button is itself the button that buys its quest.

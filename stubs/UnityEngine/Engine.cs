@@ -30,6 +30,7 @@ namespace UnityEngine
 		private class ComponentState
 		{
 			public bool Awoken;
+			public bool DestroyCalled;
 			public bool Started;
 			public bool Enabled;
 		}
@@ -264,7 +265,10 @@ namespace UnityEngine
 			if (obj is GameObject go)
 			{
 				if (go.activeInHierarchy) Deactivated(go);
-				foreach (GameObject o in Subtree(go))
+				List<GameObject> tree = Subtree(go).ToList();
+				// As in Unity, each OnDestroy runs while the other components of the tree are still there.
+				foreach (GameObject o in tree) foreach (Component c in o.components.ToList()) OnDestroying(c);
+				foreach (GameObject o in tree)
 				{
 					foreach (Component c in o.components.ToList()) DestroyComponent(c);
 					o.destroyed = true;
@@ -295,10 +299,17 @@ namespace UnityEngine
 		private static void DestroyComponent(Component c)
 		{
 			if (c.destroyed) return;
-			if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-			if (State(c).Awoken) Call(c, "OnDestroy");
+			OnDestroying(c);
 			c.destroyed = true;
 			states.Remove(c);
+		}
+
+		private static void OnDestroying(Component c)
+		{
+			if (c.destroyed || !State(c).Awoken || State(c).DestroyCalled) return;
+			if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+			State(c).DestroyCalled = true;
+			Call(c, "OnDestroy");
 		}
 
 		/// <summary>Calls a Unity message (Awake, Start, Update...) if the component declares it.</summary>
