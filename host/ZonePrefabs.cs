@@ -65,6 +65,8 @@ namespace Host
 				// A special quest's level slider, its label and confirm button show together.
 				Transform slider = Get<GameObject>(c, "questSpecialSliderGameObject").transform;
 				foreach (Component part in new Component[] { upgrade.QuestSpecialSlider, upgrade.QuestSpecialText, upgrade.QuestSpecialConfirmButton }) Move(part, slider);
+				// The stat rows (copies of the reference row) sit in the stats area, which a special quest hides.
+				Move(Get<UpgradeQuestRowView>(c, "upgradeQuestRowReference"), Get<GameObject>(c, "questStatsAreaGameObject").transform);
 			};
 			Engine.Shapes[typeof(GuildhallUIUpgradeView)] = c =>
 			{

@@ -100,6 +100,8 @@ namespace UnityEngine
 				depths[added] = depth + 1;
 				return added;
 			}
+			// A data asset's reference to another asset that its data leaves out is null, as in Unity.
+			if (owner == null && typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
