@@ -1,5 +1,6 @@
 // Stand-in for Fungus's Flowchart component (the rest of the Fungus types the game declares live
-// in src/Fungus). Running a block records its name; nothing else happens.
+// in src/Fungus). Running a block records its name and prints it, in place of the dialog the
+// block would show.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +16,7 @@ namespace Fungus
 		public bool ExecuteBlock(string blockName)
 		{
 			executedBlocks.Add(blockName);
+			Debug.Log("Tutorial block: " + blockName);
 			return true;
 		}
 	}
