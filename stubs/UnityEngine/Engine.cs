@@ -306,8 +306,9 @@ namespace UnityEngine
 
 		private static void OnDestroying(Component c)
 		{
-			if (c.destroyed || !State(c).Awoken || State(c).DestroyCalled) return;
+			if (c.destroyed) return;
 			if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+			if (!State(c).Awoken || State(c).DestroyCalled) return;
 			State(c).DestroyCalled = true;
 			Call(c, "OnDestroy");
 		}
