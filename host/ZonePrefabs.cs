@@ -1,5 +1,5 @@
 // How the prefabs shown while a zone is visible (the HUD, the zone, quest and city panels, chests)
-// their objects and which texts and icons they hold, as Unity's prefab files would; the stand-in
+// arrange their objects and which texts and icons they hold, as Unity's prefab files would; the stand-in
 // fills the rest of their serialized fields.
 using System;
 using System.Linq;
