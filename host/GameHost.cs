@@ -85,6 +85,8 @@ namespace Host
 		/// <summary>Presses the nth (from 1, in the order `show` lists them) such button, for a list whose entries share a name.</summary>
 		public void Click(string name, int nth = 1)
 		{
+			// Unity delivers no input while the game has switched its EventSystem off (a camera tween).
+			if (EventSystem.current == null && Engine.LiveObjects().Any(g => g.GetComponent<EventSystem>() != null)) throw new InvalidOperationException("input is off for now (EventSystem disabled); wait and retry");
 			Button button = Find<Button>(name).Where(b => b.interactable).Skip(nth - 1).FirstOrDefault();
 			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).Skip(nth - 1).FirstOrDefault() : null;
 			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);
@@ -108,7 +110,7 @@ namespace Host
 
 		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : class
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || ("/" + PathOf(g)).EndsWith("/" + name)))
 				.Select(g => g.GetComponent<T>()).Where(c => c != null);
 		}
 
