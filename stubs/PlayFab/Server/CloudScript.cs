@@ -159,7 +159,10 @@ namespace PlayFab
 
 		// Chests
 
-		/// <summary>Grants the contents of up to ten of the player's chests of that ID; consumeTenChests then uses them up.</summary>
+		/// <summary>
+		/// Grants the items of up to ten of the player's chests of that ID, without their
+		/// currencies (the client credits none from this answer); consumeTenChests then uses them up.
+		/// </summary>
 		private static JsonObject OpenTenChests(Title title, Player player, JObject args)
 		{
 			string chestId = Arg<string>(args, "containerItemID");
@@ -169,7 +172,7 @@ namespace PlayFab
 			if (chest == null || chest.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, chestId + " is not a container.");
 			List<ItemInstance> granted = new List<ItemInstance>();
 			for (int i = 0; i < Math.Min(CHESTS_PER_MULTI_OPEN, held); i++) granted.AddRange(OpenContainer(title, player, chest));
-			return AnswerGranted(granted);
+			return AnswerGranted(PerInstance(granted));
 		}
 
 		private static JsonObject ConsumeTenChests(Title title, Player player, JObject args)

@@ -342,21 +342,34 @@ namespace PlayFab
 			if (item == null || item.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, container.ItemId + " is not a container.");
 			player.Consume(container, 1);
 			List<ItemInstance> granted = OpenContainer(title, player, item);
+			AddCurrencies(player, item.Container.VirtualCurrencyContents);
 			return new UnlockContainerItemResult
 			{
-				GrantedItems = granted,
+				GrantedItems = PerInstance(granted),
 				VirtualCurrency = Copy(item.Container.VirtualCurrencyContents) ?? new Dictionary<string, uint>()
 			};
 		}
 
-		/// <summary>Grants a container's items, result tables and currencies.</summary>
+		/// <summary>Grants a container's items and result tables (its currencies are the caller's to add).</summary>
 		public static List<ItemInstance> OpenContainer(Title title, Player player, CatalogItem container)
 		{
 			List<string> contents = (container.Container.ItemContents ?? new List<string>())
 				.Concat((container.Container.ResultTableContents ?? new List<string>()).Select(t => title.Roll(t, random))).ToList();
-			List<ItemInstance> granted = contents.SelectMany(id => Grant(title, player, id)).ToList();
-			AddCurrencies(player, container.Container.VirtualCurrencyContents);
-			return granted;
+			return contents.SelectMany(id => Grant(title, player, id)).ToList();
+		}
+
+		/// <summary>
+		/// Grants answered once per instance: a stack granted to more than once in one opening
+		/// answers its last state, incremented by the uses of all those grants.
+		/// </summary>
+		public static List<ItemInstance> PerInstance(List<ItemInstance> granted)
+		{
+			return granted.GroupBy(i => i.ItemInstanceId).Select(g =>
+			{
+				ItemInstance last = g.Last();
+				last.UsesIncrementedBy = g.Any(i => i.UsesIncrementedBy != null) ? g.Sum(i => i.UsesIncrementedBy ?? 0) : (int?)null;
+				return last;
+			}).ToList();
 		}
 
 		// Receipts
