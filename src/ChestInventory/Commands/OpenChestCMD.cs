@@ -197,7 +197,7 @@ namespace ChestInventory.Commands
 		{
 			// A missing container means the chest can't be opened at all. The command drops it
 			// from inventory and returns the camera instead of retrying.
-			if (vaultServiceError == VaultServiceError.VaultContainerNotFound)
+			if (vaultServiceError == VaultServiceError.ContainerNotOwned)
 			{
 				// The handlers are unsubscribed before returning so that a later vault event can't
 				// reach this finished command.
