@@ -26,6 +26,7 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -34,6 +35,7 @@ namespace Host
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
 			TutorialPrefabs.Declare();
+			VaultScene.Declare();
 		}
 
 		public static void Build(string sceneName)
