@@ -56,7 +56,7 @@ namespace SkillPoints {
         /// Inventory changes only on the service's confirmation, not when the grant is requested.
         /// </summary>
         private void onSkillPointsGranted(int numGrantedSkillPoints, string zoneID) {
-            playerInventoryModel.TotalStarPointsCurrency += numGrantedSkillPoints;
+            playerInventoryModel.TotalStarPointsCurrency = numGrantedSkillPoints;
         }
     }
 }

@@ -225,13 +225,13 @@ namespace PlayFab
 			return Answer(player.Balance("SL"));
 		}
 
-		/// <summary>Adds star points (SP); answers "granted:zoneID", the count the client adds to its total.</summary>
+		/// <summary>Adds star points (SP); answers "total:zoneID", the player's new star point total.</summary>
 		private static JsonObject GrantSkillPoints(Title title, Player player, JObject args)
 		{
 			int granted = Count(args, "val");
 			string zoneId = Arg<string>(args, "zoneID");
 			player.AddCurrency("SP", granted);
-			return Answer(granted + ":" + zoneId);
+			return Answer(player.Balance("SP") + ":" + zoneId);
 		}
 
 		/// <summary>
@@ -247,10 +247,10 @@ namespace PlayFab
 			{
 				throw Fail(PlayFabErrorCode.InvalidParams, "Star points data must be four counts: " + raw);
 			}
-			SetCustomData(guildian, "StarPoints", raw);
-			int totalSpent = player.Inventory.Where(i => i.CustomData != null && i.CustomData.ContainsKey("StarPoints"))
+			int totalSpent = raw.Split(',').Sum(int.Parse) + player.Inventory.Where(i => i != guildian && i.CustomData != null && i.CustomData.ContainsKey("StarPoints"))
 				.Sum(i => i.CustomData["StarPoints"].Split(',').Sum(int.Parse));
 			if (totalSpent > player.Balance("SP")) throw Fail(PlayFabErrorCode.InsufficientFunds, "Spent " + totalSpent + " star points of " + player.Balance("SP") + ".");
+			SetCustomData(guildian, "StarPoints", raw);
 			return Answer(raw);
 		}
 
