@@ -26,6 +26,7 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
