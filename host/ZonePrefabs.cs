@@ -1,16 +1,19 @@
-// How the prefabs shown while a zone is visible (the HUD, the zone panel, the quest panel) arrange
-// their objects and which texts and icons they hold, as Unity's prefab files would; the stand-in
+// How the prefabs shown while a zone is visible (the HUD, the zone, quest and city panels, chests)
+// arrange their objects and which texts and icons they hold, as Unity's prefab files would; the stand-in
 // fills the rest of their serialized fields.
 using System;
 using System.Linq;
 using System.Reflection;
+using Inventory.Chests;
 using Localization;
 using TMPro;
+using UI.City;
 using UI.Hud;
 using UI.Quests;
 using UI.Zone;
 using UnityEngine;
 using UnityEngine.UI;
+using World.Zones.Chests;
 using World.Zones.Quests;
 
 namespace Host
@@ -49,7 +52,43 @@ namespace Host
 				quest.QuestParametertoSpritePair = Enum.GetValues(typeof(QuestParameter)).Cast<QuestParameter>().Where(p => p != QuestParameter.None)
 					.Select(p => new QuestParameterToSpritePair { QuestParameter = p, QuestParametersIcon = Icon("questparameter_" + p) }).ToArray();
 			};
-			Engine.Shapes[typeof(QuestUIUpgradeView)] = c => Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
+			// A chest is a model; the one thrown onto a zone ("Chests/chestN_zone") also animates there.
+			Engine.Companions[typeof(ChestView)] = new[] { typeof(MeshFilter) };
+			Engine.Shapes[typeof(ChestView)] = c =>
+			{
+				if (c.name.EndsWith("_zone")) c.gameObject.AddComponent<ChestZoneViewAnimation>();
+			};
+			Engine.Shapes[typeof(QuestUIUpgradeView)] = c =>
+			{
+				var upgrade = (QuestUIUpgradeView)c;
+				Get<TMProLocalizedText>(c, "levelRange").Token = "questuiview.upgrade.levelrange";
+				// A special quest's level slider, its label and confirm button show together.
+				Transform slider = Get<GameObject>(c, "questSpecialSliderGameObject").transform;
+				foreach (Component part in new Component[] { upgrade.QuestSpecialSlider, upgrade.QuestSpecialText, upgrade.QuestSpecialConfirmButton }) Move(part, slider);
+				// The stat rows (copies of the reference row) sit in the stats area, which a special quest hides.
+				Move(Get<UpgradeQuestRowView>(c, "upgradeQuestRowReference"), Get<GameObject>(c, "questStatsAreaGameObject").transform);
+			};
+			Engine.Shapes[typeof(GuildhallUIUpgradeView)] = c =>
+			{
+				var upgrade = (GuildhallUIUpgradeView)c;
+				// Each gilding popup holds its own buttons.
+				Move(upgrade.ConfirmPurchaseGildingButton, upgrade.ConfirmPopupContainer.transform);
+				Move(Get<Button>(c, "CloseConfirmPopupButton"), upgrade.ConfirmPopupContainer.transform);
+				Move(upgrade.GoToStoreButton, upgrade.GoToStorePopupContainer.transform);
+				Move(Get<Button>(c, "CloseStorePopupButton"), upgrade.GoToStorePopupContainer.transform);
+				// The unlock button and the capacity toggle carry their labels.
+				var unlockText = Get<LocalizedTextBase>(c, "unlockGildingLocalizedText");
+				unlockText.Token = "cityuiview.guildhalluiupgradeview.unlockgilding";
+				Move(unlockText, upgrade.UnlockGildingBonusesButton.transform);
+				var capacityText = Get<LocalizedTextBase>(c, "gildMaxCapacityLocalizedText");
+				capacityText.Token = "cityuiview.guildhalluiupgradeview.gildmaxcapacity";
+				Move(capacityText, upgrade.GildMaxCapacityToggle.transform);
+			};
+			Engine.Shapes[typeof(QuestUILockedView)] = c =>
+			{
+				// One entry for each prerequisite that a locked node can list.
+				((QuestUILockedView)c).unlockQuestViews = Enumerable.Range(0, 3).Select(i => Under<UnlockQuestView>(c.transform, "UnlockQuest" + i)).ToArray();
+			};
 			Engine.Shapes[typeof(QuestUIPurchaseView)] = c =>
 			{
 				// The base select button is itself the button that buys its quest.
