@@ -27,6 +27,7 @@ namespace Host
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
 			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
+			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
