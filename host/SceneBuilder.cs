@@ -42,6 +42,7 @@ namespace Host
 			if (ZoneScenes.IsZone(sceneName)) build = () => ZoneScenes.Build(sceneName);
 			else if (!scenes.TryGetValue(sceneName, out build)) throw new InvalidOperationException("The host has no scene named " + sceneName);
 			Engine.Build(build);
+			TutorialPrefabs.HookScene(sceneName);
 		}
 
 		internal static T New<T>(string name) where T : Component
