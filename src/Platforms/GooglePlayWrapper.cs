@@ -3,6 +3,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using Platforms.Logger;
+using UnityEngine.SocialPlatforms;
 
 namespace Platforms
 {
@@ -167,6 +168,14 @@ namespace Platforms
         {
             // progress is a percentage, and onResult receives the plugin's success flag.
             PlayGamesPlatform.Instance.ReportProgress(achievementId, progress, onResult);
+        }
+
+        /// <summary>
+        /// Loads the achievements as Google Play holds them, with the progress reported so far.
+        /// </summary>
+        public void LoadAchievements(Action<IAchievement[]> onResult)
+        {
+            PlayGamesPlatform.Instance.LoadAchievements(onResult);
         }
     }
 }

@@ -1,13 +1,16 @@
 // Stand-in for Google Play Games (GooglePlayGames.PlayGamesPlatform and its client configuration).
 // Keeps what it is told: authenticating signs the local player in and answers success (unless the
 // stand-in-only SignInFails is set), the server auth code is derived from the local player id,
-// reported achievement progress is kept by id, and saved games live in memory. Everything is
-// forgotten when the engine is reset.
+// reported achievement progress is kept by id for the account (and printed) and answers
+// LoadAchievements on the next frame, and saved games live in memory. Everything is forgotten when
+// the engine is reset.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
@@ -27,7 +30,8 @@ namespace GooglePlayGames
 	{
 		private static PlayGamesPlatform instance;
 
-		private readonly Dictionary<string, double> progress = new Dictionary<string, double>();
+		// Kept by Google Play for the account, so a new instance (InitializeInstance) still has it.
+		private static readonly Dictionary<string, double> progress = new Dictionary<string, double>();
 		private readonly SavedGameClient savedGames;
 		private bool authenticated;
 
@@ -36,6 +40,7 @@ namespace GooglePlayGames
 			Engine.Resetting += () =>
 			{
 				instance = null;
+				progress.Clear();
 				DebugLogEnabled = false;
 				SignInFails = false;
 				LocalPlayerId = DefaultPlayerId;
@@ -81,8 +86,25 @@ namespace GooglePlayGames
 
 		public void ReportProgress(string achievementId, double progress, Action<bool> callback)
 		{
-			if (authenticated) this.progress[achievementId] = progress;
+			if (authenticated)
+			{
+				PlayGamesPlatform.progress[achievementId] = progress;
+				Debug.Log("Google Play Games: achievement " + achievementId + " at " + progress + "%");
+			}
 			if (callback != null) callback(authenticated);
+		}
+
+		/// <summary>Answers, on the next frame, the achievements that were reported, with their progress.</summary>
+		public void LoadAchievements(Action<IAchievement[]> callback)
+		{
+			IAchievement[] achievements = progress.Select(p => (IAchievement)new ReportedAchievement(p.Key, p.Value)).ToArray();
+			Action answer = null;
+			answer = () =>
+			{
+				Engine.Tick -= answer;
+				callback(achievements);
+			};
+			Engine.Tick += answer;
 		}
 
 		/// <summary>Stand-in only: the progress last reported for an achievement, or null.</summary>
@@ -91,5 +113,18 @@ namespace GooglePlayGames
 			double value;
 			return progress.TryGetValue(achievementId, out value) ? value : (double?)null;
 		}
+	}
+
+	internal class ReportedAchievement : IAchievement
+	{
+		public ReportedAchievement(string id, double percentCompleted)
+		{
+			this.id = id;
+			this.percentCompleted = percentCompleted;
+		}
+
+		public string id { get; }
+		public double percentCompleted { get; }
+		public bool completed { get { return percentCompleted >= 100.0; } }
 	}
 }

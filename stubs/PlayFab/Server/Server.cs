@@ -1,8 +1,8 @@
 // Part of the PlayFab server stand-in: what the server does for each client call. A call is
 // served at once against the title (Title) and the signed-in player (Players); its answer reaches
 // the client's callback on the next engine frame (Engine.Tick), like a network round trip. A call
-// that fails leaves the stored players as they were. An engine reset forgets the session, the
-// loaded title and players and the answers not yet delivered.
+// that fails leaves the stored players as they were; a player event is printed as it is kept. An
+// engine reset forgets the session, the loaded title and players and the answers not yet delivered.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -225,6 +225,7 @@ namespace PlayFab
 			Require(request.EventName, "EventName");
 			PlayerEvent e = new PlayerEvent { EventId = NewId(), EventName = request.EventName, Timestamp = DateTime.UtcNow, Body = request.Body };
 			player.Events.Add(e);
+			Debug.Log("PlayFab event: " + e.EventName);
 			Changed();
 			return new WriteEventResponse { EventId = e.EventId };
 		}
