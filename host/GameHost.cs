@@ -1,8 +1,8 @@
 // The host's loop and commands: `wait SECONDS` runs frames, `show` prints the active objects with
 // their texts and buttons, `click NAME` presses the active Button (or touches the object that
 // takes pointer events, shown as [touch]) whose object name or path ends with NAME, `type NAME
-// TEXT` sets an input field, `key NAME` presses a key or axis (such as Back) for one frame,
-// `quit` ends.
+// TEXT` sets an input field, `toggle NAME` flips a toggle, `key NAME` presses a key or axis (such
+// as Back) for one frame, `quit` ends.
 using System;
 using System.Globalization;
 using System.IO;
@@ -54,6 +54,7 @@ namespace Host
 					case "show": output.Write(Show()); break;
 					case "click": Click(parts[1]); break;
 					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+					case "toggle": Toggle(parts[1]); break;
 					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
 					case "quit": Quit = true; break;
 					default: output.WriteLine("unknown command: " + parts[0]); break;
@@ -94,6 +95,15 @@ namespace Host
 				(pressable as IPointerDownHandler)?.OnPointerDown(new PointerEventData());
 				pressable.OnPointerUp(new PointerEventData());
 			}
+			Engine.Frame(FrameSeconds);
+		}
+
+		/// <summary>Flips the active, interactable Toggle whose object name or path ends with NAME, as a tap on it does.</summary>
+		public void Toggle(string name)
+		{
+			Toggle toggle = Find<Toggle>(name).FirstOrDefault(t => t.interactable);
+			if (toggle == null) throw new InvalidOperationException("no active toggle " + name);
+			toggle.isOn = !toggle.isOn;
 			Engine.Frame(FrameSeconds);
 		}
 

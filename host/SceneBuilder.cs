@@ -34,6 +34,7 @@ namespace Host
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
 			TutorialPrefabs.Declare();
+			SettingsPrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)
