@@ -1,7 +1,7 @@
-// What the game's prefabs and scenes hold for the tutorial, as Unity's files would: the HUD's root
-// carries the Canvas under which the tutorial's UI arrows are placed, and the buttons whose press
-// is a tutorial step carry a ButtonTutorialView set to that step (the game adds the prestige
-// selection's itself).
+// What the game's prefabs and scenes hold for the tutorial, as Unity's files would: the tutorial
+// view's flowchart blocks that reward the player, the HUD's root carries the Canvas under which the
+// tutorial's UI arrows are placed, and the buttons whose press is a tutorial step carry a
+// ButtonTutorialView set to that step (the game adds the prestige selection's itself).
 using System.Linq;
 using CardCollection;
 using ChestInventory;
@@ -18,6 +18,14 @@ namespace Host
 	{
 		public static void Declare()
 		{
+			Engine.Shapes[typeof(TutorialView)] = c =>
+			{
+				// Arriving on the first island brings a guildian for its city; leaving the city, gold.
+				((TutorialView)c).flowchart.Calls.AddRange(new[]
+				{
+					"TravelToIsland GrantRewardItem g0", "TravelToIsland ActivateNewGuildianView 0", "CloseCity GrantRewardCurrency 1000",
+				});
+			};
 			Engine.Companions[typeof(HudUIView)] = new[] { typeof(Canvas) };
 			Engine.Shapes[typeof(MonoBehaviour)] = c =>
 			{
