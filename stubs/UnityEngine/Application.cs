@@ -123,6 +123,13 @@ namespace UnityEngine
 			return pressed.Contains(axisName) ? 1f : 0f;
 		}
 
+		/// <summary>A key held when the engine is reset is let go (frames count from 0 again).</summary>
+		internal static void Reset()
+		{
+			pressed.Clear();
+			pressedFrame = -1;
+		}
+
 		public static int touchCount { get { return 0; } }
 
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }

@@ -124,6 +124,7 @@ namespace UnityEngine
 			Coroutines.Clear();
 			Resetting?.Invoke();
 			Time.Reset();
+			Input.Reset();
 			SceneManager.Reset();
 			Resources.Reset();
 			SerializedFields.Reset();
