@@ -26,6 +26,8 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.CARD_COLLECTION, CardScenes.BuildCardCollection },
+			{ AppSceneConstants.TRANSMUTE, CardScenes.BuildTransmute },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -33,6 +35,7 @@ namespace Host
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
+			CardScenes.Declare();
 		}
 
 		public static void Build(string sceneName)

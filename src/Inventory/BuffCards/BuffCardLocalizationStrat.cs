@@ -80,8 +80,8 @@ namespace Inventory.BuffCards
                 case BuffTargetType.Node:
                     token = getTokenAndFormatParamsForNode(buffModel, isName, out formatParams);
                     break;
-                // Zone-targeted buffs are described through their quest type.
-                case BuffTargetType.Zone:
+                // Quest-type buffs are described through the quest type they target.
+                case BuffTargetType.QuestType:
                     token = getTokenAndFormatParamsForQuestType(buffModel, isName, out formatParams);
                     break;
                 // Unhandled target types return a fixed placeholder instead of throwing.

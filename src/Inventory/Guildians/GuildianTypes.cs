@@ -5,6 +5,6 @@ namespace Inventory.Guildians
 		/// <summary>
 		/// The guildian the card collection opens on by default.
 		/// </summary>
-		public const GuildianType LUKEY_THE_LEUCORRHUS = GuildianType.Knight;
+		public const GuildianType LUKEY_THE_LEUCORRHUS = GuildianType.Explorer;
 	}
 }

@@ -198,12 +198,13 @@ namespace PlayFab
 
 		// Forging
 
-		/// <summary>Grants a recipe's result, or one rolled from its drop table; answers "itemID:instanceID:uses:remaining".</summary>
+		/// <summary>Grants a recipe's result, or one rolled from its drop table; answers "itemID:instanceID".</summary>
 		private static JsonObject GrantForgedItem(Title title, Player player, JObject args)
 		{
 			string resultId = Arg<string>(args, "resultID");
 			bool dropTable = args["isResultDropTable"] != null && (bool)args["isResultDropTable"];
-			return AnswerGranted(Grant(title, player, dropTable ? title.Roll(resultId, random) : resultId).Take(1));
+			ItemInstance forged = Grant(title, player, dropTable ? title.Roll(resultId, random) : resultId)[0];
+			return Answer(forged.ItemId + ":" + forged.ItemInstanceId);
 		}
 
 		private static JsonObject ConsumeForgingIngredients(Title title, Player player, JObject args)

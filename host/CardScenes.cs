@@ -1,0 +1,164 @@
+// The card collection and transmute scenes ("CardCollection", "Transmute"), as Unity's scenes hold
+// them: the additive root and the scene's view on a canvas, with the list templates the views
+// clone (a card, a slot, a category tab, an ingredient...), the forge's four slots, its result
+// particles for each rarity and the camera's destinations. The stand-in fills the rest of their
+// serialized fields.
+using System;
+using System.Linq;
+using System.Reflection;
+using AppSceneManagement;
+using CardCollection;
+using CardCollection.CardDetails;
+using CardCollection.CardSelection;
+using CardCollection.CardSlots;
+using CardCollection.CardSlots.SlotGroupStats;
+using CardCollection.CategorySelection;
+using Localization;
+using Rarity;
+using Transmute;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+	internal static class CardScenes
+	{
+		private const float RESULT_PARTICLES_SEC = 1f;
+
+		/// <summary>List elements that are their own button.</summary>
+		public static void Declare()
+		{
+			Engine.Companions[typeof(CategoryListElemView)] = new[] { typeof(Button) };
+			Engine.Companions[typeof(SubCategoryListElemView)] = new[] { typeof(Button) };
+		}
+
+		public static void BuildCardCollection()
+		{
+			CardSlotListElemView slot = null;
+			Engine.Build(() => slot = CardCollectionObjects());
+			Unassigned(slot, "ItemCardView");
+		}
+
+		public static void BuildTransmute()
+		{
+			ForgeView forge = null;
+			Engine.Build(() => forge = TransmuteObjects());
+			foreach (ForgeCardSlotView slot in Get<ForgeCardSlotView[]>(forge, "forgeCardSlotViews")) Unassigned(slot, "ingredientListElemView");
+		}
+
+		private static CardSlotListElemView CardCollectionObjects()
+		{
+			New<AdditiveAppSceneRoot>("AdditiveAppSceneRoot");
+			CardCollectionSceneView view = Under<CardCollectionSceneView>(New<Canvas>("CardCollectionCanvas"), "CardCollectionSceneView");
+			view.MainCamera = Under<Camera>(view, "MainCamera");
+
+			view.CategorySelectionView = Under<CategorySelectionView>(view, "CategorySelectionView");
+			CategoryListView categories = Under<CategoryListView>(view.CategorySelectionView, "CategoryListView");
+			view.CategorySelectionView.CategoryListView = categories;
+			// One tab per category, each with its two sprites.
+			Type pairType = typeof(CategoryListView).Assembly.GetType("CardCollection.CategorySelection.CardCategoryTypeSpritePair");
+			Array pairs = Array.CreateInstance(pairType, 2);
+			foreach (CardCategoryType category in Enum.GetValues(typeof(CardCategoryType)))
+			{
+				object pair = Activator.CreateInstance(pairType);
+				pairType.GetField("CardCategoryType").SetValue(pair, category);
+				pairType.GetField("ActiveSprite").SetValue(pair, Resources.Load<Sprite>("UI/Icons/category_" + category));
+				pairType.GetField("InactiveSprite").SetValue(pair, Resources.Load<Sprite>("UI/Icons/category_" + category + "_off"));
+				pairs.SetValue(pair, (int)category);
+			}
+			Set(categories, "CardCategoryToSprites", pairs);
+			Set(categories, "categoryListElemViewRef", Under<CategoryListElemView>(categories, "CategoryTab"));
+			SubCategoryListView subCategories = Under<SubCategoryListView>(view.CategorySelectionView, "SubCategoryListView");
+			view.CategorySelectionView.SubCategoryListView = subCategories;
+			Set(subCategories, "subCategoryListElemRef", Under<SubCategoryListElemView>(subCategories, "SubCategory"));
+
+			view.CardSelectionView = Under<CardSelectionView>(view, "CardSelectionView");
+			CardListView cards = Under<CardListView>(view.CardSelectionView, "CardListView");
+			view.CardSelectionView.CardListView = cards;
+			Set(cards, "MainCamera", view.MainCamera);
+			// The card is its own equip button.
+			CardListElemView card = Under<CardListElemView>(Under<RectTransform>(cards, "Content"), "Card");
+			Set(card, "button", card.GetComponent<Button>());
+			Set(cards, "cardListElemViewRef", card);
+			view.CardSelectionView.CardFiltersView = Under<CardFiltersView>(view.CardSelectionView, "CardFiltersView");
+
+			view.CardSlotsView = Under<CardSlotsView>(view, "CardSlotsView");
+			CardSlotsListView slots = Under<CardSlotsListView>(view.CardSlotsView, "CardSlotsListView");
+			view.CardSlotsView.CardSlotListView = slots;
+			CardSlotListElemView slot = Under<CardSlotListElemView>(slots, "Slot");
+			Set(slots, "cardSlotListElemViewRef", slot);
+			SlotGroupStatsView stats = Under<SlotGroupStatsView>(view.CardSlotsView, "SlotGroupStatsView");
+			view.CardSlotsView.SlotGroupStatsView = stats;
+			Set(stats, "statNameValuePairViewRef", Under<StatNameValuePairView>(stats, "Stat"));
+			// Two columns of stats.
+			Set(stats, "statsGroups", Enumerable.Range(0, 2)
+				.Select(i => new StatsGroup { MaxElems = 2, LayoutRoot = Under<GridLayoutGroup>(stats, "StatsColumn" + i) }).ToArray());
+
+			view.CardDetailsView = Under<CardDetailsView>(view, "CardDetailsView");
+			TMProLocalizedText location = Under<TMProLocalizedText>(view.CardDetailsView, "EquippedLocationText");
+			location.Token = "cardcollection.carddetails.equippedlocation";
+			Set(view.CardDetailsView, "equippedCardLocationText", location);
+			return slot;
+		}
+
+		private static ForgeView TransmuteObjects()
+		{
+			New<AdditiveAppSceneRoot>("AdditiveAppSceneRoot");
+			TransmuteSceneView view = Under<TransmuteSceneView>(New<Canvas>("TransmuteCanvas"), "TransmuteSceneView");
+			view.MainCamera = Under<Camera>(view, "MainCamera");
+			view.AttemptTransmuteDestinations = new[] { Under<RectTransform>(view, "AttemptTransmuteDestination").transform };
+			Under<GoldCurrencyView>(view, "GoldCurrencyView");
+
+			view.IngredientsListView = Under<IngredientsListView>(view, "IngredientsListView");
+			RectTransform ingredients = Under<RectTransform>(view.IngredientsListView, "Ingredients");
+			Set(view.IngredientsListView, "ingredientListElemsContainer", ingredients);
+			Set(view.IngredientsListView, "ingredientListElemViewRef", Under<IngredientListElemView>(ingredients, "Ingredient"));
+
+			view.RecipeBookView = Under<RecipeBookView>(view, "RecipeBookView");
+			RectTransform recipes = Under<RectTransform>(view.RecipeBookView, "RecipeList");
+			Set(view.RecipeBookView, "recipeListContainer", recipes);
+			Set(view.RecipeBookView, "recipeListElemViewReference", Under<RecipeListElemView>(Under<RectTransform>(recipes, "Recipes"), "Recipe"));
+
+			view.ForgeView = Under<ForgeView>(view, "ForgeView");
+			Set(view.ForgeView, "forgeCardSlotViews", Enumerable.Range(0, TransmuteConstants.MAX_RECIPE_INGREDIENTS)
+				.Select(i => Under<ForgeCardSlotView>(view.ForgeView, "ForgeSlot" + i)).ToArray());
+			// The particles that play for each rarity of result, None for a failed forge.
+			Set(view.ForgeView, "resultParticlesViews", Enum.GetValues(typeof(RarityType)).Cast<RarityType>().Where(r => r < RarityType.Gold)
+				.Select(r => ResultParticles(view.ForgeView, r)).ToArray());
+			return view.ForgeView;
+		}
+
+		private static ForgeResultParticlesView ResultParticles(ForgeView forge, RarityType rarity)
+		{
+			ForgeResultParticlesView particles = Under<ForgeResultParticlesView>(forge, "ResultParticles" + rarity);
+			particles.RarityType = rarity;
+			particles.ForcedWaitTimeSec = RESULT_PARTICLES_SEC;
+			Set(particles, "TotalDurationSec", RESULT_PARTICLES_SEC);
+			Under<ParticleSystem>(particles, "Particles");
+			return particles;
+		}
+
+		/// <summary>A reference hidden from the inspector, which the scene leaves empty for the code to set.</summary>
+		private static void Unassigned(Component owner, string field)
+		{
+			UnityEngine.Object.DestroyImmediate(Get<Component>(owner, field).gameObject);
+			Set(owner, field, null);
+		}
+
+		private static T Get<T>(Component owner, string field)
+		{
+			return (T)Field(owner, field).GetValue(owner);
+		}
+
+		private static void Set(Component owner, string field, object value)
+		{
+			Field(owner, field).SetValue(owner, value);
+		}
+
+		private static FieldInfo Field(Component owner, string field)
+		{
+			return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		}
+	}
+}
