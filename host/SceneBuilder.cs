@@ -36,6 +36,7 @@ namespace Host
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
 			CardScenes.Declare();
+			TutorialPrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)
