@@ -1,8 +1,9 @@
 // The card collection and transmute scenes ("CardCollection", "Transmute"), as Unity's scenes hold
 // them: the additive root and the scene's view on a canvas, with the list templates the views
 // clone (a card, a slot, a category tab, an ingredient...), the forge's four slots, its result
-// particles for each rarity and the camera's destinations. The stand-in fills the rest of their
-// serialized fields.
+// particles for each rarity, the camera's destinations, and the parts that sit inside a panel the
+// views show and hide (an unlock text in its container, the upgrade details...). The stand-in
+// fills the rest of their serialized fields.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,7 @@ using CardCollection.CardSlots.SlotGroupStats;
 using CardCollection.CategorySelection;
 using Localization;
 using Rarity;
+using TMPro;
 using Transmute;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,9 +86,11 @@ namespace Host
 			view.CardSelectionView.CardFiltersView = Under<CardFiltersView>(view.CardSelectionView, "CardFiltersView");
 
 			view.CardSlotsView = Under<CardSlotsView>(view, "CardSlotsView");
+			Inside(view.CardSlotsView, "slotGroupUnlockConditionContainer", "slotGroupUnlockConditionText");
 			CardSlotsListView slots = Under<CardSlotsListView>(view.CardSlotsView, "CardSlotsListView");
 			view.CardSlotsView.CardSlotListView = slots;
 			CardSlotListElemView slot = Under<CardSlotListElemView>(slots, "Slot");
+			Inside(slot, "slotUnlockConditionContainer", "slotUnlockConditionText");
 			Set(slots, "cardSlotListElemViewRef", slot);
 			SlotGroupStatsView stats = Under<SlotGroupStatsView>(view.CardSlotsView, "SlotGroupStatsView");
 			view.CardSlotsView.SlotGroupStatsView = stats;
@@ -96,9 +100,14 @@ namespace Host
 				.Select(i => new StatsGroup { MaxElems = 2, LayoutRoot = Under<GridLayoutGroup>(stats, "StatsColumn" + i) }).ToArray());
 
 			view.CardDetailsView = Under<CardDetailsView>(view, "CardDetailsView");
-			TMProLocalizedText location = Under<TMProLocalizedText>(view.CardDetailsView, "EquippedLocationText");
-			location.Token = "cardcollection.carddetails.equippedlocation";
-			Set(view.CardDetailsView, "equippedCardLocationText", location);
+			Inside(view.CardDetailsView, "EquippedLocationObject", "equippedCardLocationText");
+			Get<TMProLocalizedText>(view.CardDetailsView, "equippedCardLocationText").Token = "cardcollection.carddetails.equippedlocation";
+			Inside(view.CardDetailsView, "UpgradeDetailsContainer", "NewCardStatsText", "UpgradeCostText", "GoldCurrencyText", "UpgradeCardButton",
+				"upgradeProgressText", "currentLevelText", "nextLevelText", "notEnoughGoldText", "notEnoughCardsText");
+			Part(view.CardDetailsView, "upgradeButtonText", view.CardDetailsView.UpgradeCardButton.transform);
+			Get<TextMeshProUGUI>(view.CardDetailsView, "upgradeButtonText").text = "Upgrade";
+			Get<TextMeshProUGUI>(view.CardDetailsView, "notEnoughGoldText").text = "Not enough gold";
+			Get<TextMeshProUGUI>(view.CardDetailsView, "notEnoughCardsText").text = "Not enough cards";
 			return slot;
 		}
 
@@ -109,6 +118,7 @@ namespace Host
 			view.MainCamera = Under<Camera>(view, "MainCamera");
 			view.AttemptTransmuteDestinations = new[] { Under<RectTransform>(view, "AttemptTransmuteDestination").transform };
 			Under<GoldCurrencyView>(view, "GoldCurrencyView");
+			Inside(view, "TransmuteButtonsContainer", "ClearButton", "ForgeButton");
 
 			view.IngredientsListView = Under<IngredientsListView>(view, "IngredientsListView");
 			RectTransform ingredients = Under<RectTransform>(view.IngredientsListView, "Ingredients");
@@ -116,9 +126,9 @@ namespace Host
 			Set(view.IngredientsListView, "ingredientListElemViewRef", Under<IngredientListElemView>(ingredients, "Ingredient"));
 
 			view.RecipeBookView = Under<RecipeBookView>(view, "RecipeBookView");
-			RectTransform recipes = Under<RectTransform>(view.RecipeBookView, "RecipeList");
-			Set(view.RecipeBookView, "recipeListContainer", recipes);
-			Set(view.RecipeBookView, "recipeListElemViewReference", Under<RecipeListElemView>(Under<RectTransform>(recipes, "Recipes"), "Recipe"));
+			Inside(view.RecipeBookView, "recipeListContainer", "NextPageButton", "PrevPageButton", "pageCountText");
+			RectTransform recipes = Under<RectTransform>(Get<RectTransform>(view.RecipeBookView, "recipeListContainer"), "Recipes");
+			Set(view.RecipeBookView, "recipeListElemViewReference", Under<RecipeListElemView>(recipes, "Recipe"));
 
 			view.ForgeView = Under<ForgeView>(view, "ForgeView");
 			Set(view.ForgeView, "forgeCardSlotViews", Enumerable.Range(0, TransmuteConstants.MAX_RECIPE_INGREDIENTS)
@@ -137,6 +147,24 @@ namespace Host
 			Set(particles, "TotalDurationSec", RESULT_PARTICLES_SEC);
 			Under<ParticleSystem>(particles, "Particles");
 			return particles;
+		}
+
+		/// <summary>The container object of the owner's field, with the objects of its other fields inside.</summary>
+		private static void Inside(Component owner, string container, params string[] fields)
+		{
+			RectTransform holder = Under<RectTransform>(owner, container);
+			FieldInfo field = Field(owner, container);
+			field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)holder.gameObject : holder);
+			foreach (string name in fields) Part(owner, name, holder);
+		}
+
+		/// <summary>The object of the owner's field, made under that parent.</summary>
+		private static void Part(Component owner, string name, Transform parent)
+		{
+			FieldInfo field = Field(owner, name);
+			GameObject part = new GameObject(name, typeof(RectTransform));
+			part.transform.SetParent(parent, false);
+			field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(field.FieldType));
 		}
 
 		/// <summary>A reference hidden from the inspector, which the scene leaves empty for the code to set.</summary>
