@@ -28,6 +28,8 @@ namespace Host
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
 			{ AppSceneConstants.CARD_COLLECTION, CardScenes.BuildCardCollection },
 			{ AppSceneConstants.TRANSMUTE, CardScenes.BuildTransmute },
+			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
+			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -37,6 +39,7 @@ namespace Host
 			ZonePrefabs.Declare();
 			CardScenes.Declare();
 			TutorialPrefabs.Declare();
+			VaultScene.Declare();
 		}
 
 		public static void Build(string sceneName)
