@@ -33,6 +33,7 @@ namespace Host
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
+			WorldMapPrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)

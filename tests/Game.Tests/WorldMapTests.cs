@@ -1,0 +1,86 @@
+using Net.Services.Inventory;
+using Player;
+using Prestige;
+using Tutorial;
+using UI.WorldMap.ZoneDetails;
+using UnityEngine;
+using World;
+using World.Zones;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class WorldMapTests : GameTest
+	{
+		[Fact]
+		public void TheMapTravelsToZone1AndBack()
+		{
+			StartWithMap();
+			AppContext.Container.GetRegisteredInstance<InventoryService>().GrantItem("zk1");
+			Host.Wait(2f);
+
+			TravelTo("zone1");
+			Assert.Equal("zone1", VisibleZoneID);
+			TravelTo("zone0");
+			Assert.Equal("zone0", VisibleZoneID);
+		}
+
+		[Fact]
+		public void AZoneWithoutItsKeyShowsItsConditionAndNoTravel()
+		{
+			StartWithMap();
+			Host.Click("MapButton");
+			Host.Click("zone1/button");
+
+			Assert.Contains("Complete quest 4 in Greenvale", Host.Show());
+			Assert.False(UnityEngine.Object.FindObjectOfType<ZoneDetailsView>().TravelButton.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void APrestigeRaisesZone0sDifficultyForItsCost()
+		{
+			StartWithMap();
+			Player.TutorialProgressData.CompleteStep(TutorialStep.PRESTIGE_OPEN_MAP_30);
+			double gold = Player.InventoryModel.GoldCurrencyAmount;
+			foreach (string button in new[] { "MapButton", "zone0/button", "PrestigeTabButton", "Stalwart_SelectPrestigeLevelButton", "PrestigeButton", "confirmPrestigeButton" }) Host.Click(button);
+
+			ZoneModel zone0 = AppContext.Container.GetRegisteredInstance<WorldModel>().GetZoneModelByID("zone0");
+			Assert.Equal(PrestigeDifficultyType.Stalwart, zone0.PrestigeDifficultyType);
+			Assert.Equal(gold - zone0.PrestigeMultipliersModel.GetMultipliersSetForDifficultyType(PrestigeDifficultyType.Stalwart).PrestigeLevelUnlockCost, Player.InventoryModel.GoldCurrencyAmount);
+			Host.Click("TravelButton");
+			Host.Wait(2f);
+			Assert.Equal("zone0", VisibleZoneID);
+		}
+
+		private PlayerModel Player
+		{
+			get { return AppContext.Container.GetRegisteredInstance<PlayerModel>(); }
+		}
+
+		private string VisibleZoneID
+		{
+			get { return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController.ID; }
+		}
+
+		private void StartInZone0()
+		{
+			Host.Start();
+			Host.Wait(20f);
+		}
+
+		/// <summary>Starts in zone0 with the tutorial past the step that opens the map button.</summary>
+		private void StartWithMap()
+		{
+			StartInZone0();
+			Player.TutorialProgressData.CompleteStep(TutorialStep.EQUIP_CARD_9);
+		}
+
+		private void TravelTo(string zoneID)
+		{
+			Host.Click("MapButton");
+			Host.Click(zoneID + "/button");
+			Host.Click("TravelButton");
+			Host.Wait(2f);
+		}
+	}
+}
