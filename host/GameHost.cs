@@ -2,7 +2,7 @@
 // their texts and buttons, `click NAME` presses the active Button (or touches the object that
 // takes pointer events, shown as [touch]) whose object name or path ends with NAME, `type NAME
 // TEXT` sets an input field, `key NAME` presses a key or axis (such as Back) for one frame,
-// `quit` ends.
+// `focus off|on` tells the game that the application lost or regained focus, `quit` ends.
 using System;
 using System.Globalization;
 using System.IO;
@@ -55,6 +55,7 @@ namespace Host
 					case "click": Click(parts[1]); break;
 					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
+					case "focus": Engine.Broadcast("OnApplicationFocus", parts[1] == "on"); Engine.Frame(FrameSeconds); break;
 					case "quit": Quit = true; break;
 					default: output.WriteLine("unknown command: " + parts[0]); break;
 				}

@@ -1,6 +1,13 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Host;
 using Net.Services.Inventory;
+using Net.Services.SaveGame;
+using OfflineProgress;
 using Player;
 using Prestige;
+using SaveGame;
 using Tutorial;
 using UI.WorldMap.ZoneDetails;
 using UnityEngine;
@@ -50,6 +57,49 @@ namespace Game.Tests
 			Host.Click("TravelButton");
 			Host.Wait(2f);
 			Assert.Equal("zone0", VisibleZoneID);
+		}
+
+		[Fact]
+		public void AStartAfterHoursAwayRunsTheMissedTurnsAndShowsTheRewards()
+		{
+			StartInZone0();
+			Host.Click("QuestNode0/QuestNodeUIButton");
+			Host.Wait(2f);
+			Host.Click("selectQuestButtonBase");
+			Host.Wait(5f);
+			SaveGameData save = SaveGameData.FromModels(AppContext.Container.GetRegisteredInstance<WorldController>(), Player, DateTime.UtcNow.AddHours(-3));
+			AppContext.Container.GetRegisteredInstance<SaveGameService>().SaveGame(save);
+			Host.Wait(1f);
+
+			Engine.Reset();
+			GameHost secondStart = new GameHost(TextWriter.Null);
+			secondStart.Start();
+			secondStart.Wait(20f);
+
+			Assert.Contains("You were away for 3h", secondStart.Show());
+			Assert.True(Player.PlayerLevelModel.Level > save.PlayerModelSaveData.Level);
+		}
+
+		[Fact]
+		public void OfflineProgressRunsOnlyAfterMoreThan180SecondsAway()
+		{
+			StartInZone0();
+			Host.Click("SaveButon");
+			Host.Wait(3f);
+			Host.Execute("focus off");
+			Host.Execute("focus on");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OfflineProgressUIView>());
+
+			Host.Execute("focus off");
+			// Five minutes pass before the player comes back.
+			MobileOfflineProgressController offline = AppContext.Container.GetRegisteredInstance<MobileOfflineProgressController>();
+			typeof(MobileOfflineProgressController).GetField("pauseTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(offline, DateTime.UtcNow.AddMinutes(-5));
+			Player.LastSaveGameData.Timestamp -= 300;
+			Host.Execute("focus on");
+			Host.Wait(1f);
+
+			Assert.Contains("You were away for 5m", Host.Show());
+			Assert.Null(AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController);
 		}
 
 		private PlayerModel Player
