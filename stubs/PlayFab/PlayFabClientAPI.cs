@@ -88,7 +88,7 @@ namespace PlayFab
 
 		public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			Server.Call(() => { Server.Session(); return new GetTimeResult { Time = DateTime.UtcNow }; }, resultCallback, errorCallback);
+			Server.Call(() => { Server.Session(); return new GetTimeResult { Time = DateTime.UtcNow + Server.ClockOffset }; }, resultCallback, errorCallback);
 		}
 
 		/// <summary>The event is kept with the stored player (its Events list).</summary>

@@ -102,6 +102,22 @@ namespace Game.Tests
 			Assert.Null(AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController);
 		}
 
+		[Fact]
+		public void AtTheEventsEndThePlayerOnTheIslandGoesBackToZone0()
+		{
+			ZoneModel island = Resources.Load<ZoneEditorData>("zone2_ZoneEditorData").ZoneModel;
+			PlayFab.Server.ClockOffset = new DateTime(island.EventEndYear, island.EventEndMonth, island.EventEndDay).AddSeconds(-40) - DateTime.UtcNow;
+			StartWithMap();
+			AppContext.Container.GetRegisteredInstance<InventoryService>().GrantItem("zk2");
+			Host.Wait(2f);
+			TravelTo("zone2");
+			Assert.Equal("zone2", VisibleZoneID);
+
+			Host.Wait(30f);
+
+			Assert.Equal("zone0", VisibleZoneID);
+		}
+
 		private PlayerModel Player
 		{
 			get { return AppContext.Container.GetRegisteredInstance<PlayerModel>(); }

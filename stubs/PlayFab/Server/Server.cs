@@ -27,6 +27,9 @@ namespace PlayFab
 		private static string sessionPlayFabId;
 		private static bool changed;
 
+		/// <summary>Stand-in only: how far the time that GetTime answers runs from the machine's clock (tests set it; a reset clears it).</summary>
+		internal static TimeSpan ClockOffset;
+
 		static Server()
 		{
 			Engine.Tick += DeliverAnswers;
@@ -89,6 +92,7 @@ namespace PlayFab
 		{
 			answers.Clear();
 			sessionPlayFabId = null;
+			ClockOffset = TimeSpan.Zero;
 			Players.Forget();
 			Title.Forget();
 		}
