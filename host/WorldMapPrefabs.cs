@@ -51,8 +51,6 @@ namespace Host
 			Engine.Shapes[typeof(PrestigePageView)] = c => ((PrestigePageView)c).PrestigeUIView = Nested(((PrestigePageView)c).PrestigeUIView);
 			Engine.Shapes[typeof(PrestigeUIView)] = c =>
 			{
-				// The shallow copy that a nested prefab replaced is left as it is.
-				if (c == null) return;
 				var prestige = (PrestigeUIView)c;
 				Transform info = prestige.PrestigeInfoContainer.transform;
 				foreach (string field in new[] { "newPrestigeLevelInformationText", "prestigeTitleText", "recommendedLevelText", "starPointsToEarnText" })
