@@ -37,7 +37,8 @@ namespace UnityEngine
 			int depth;
 			depths.TryGetValue(c, out depth);
 			depths.Remove(c);
-			if (IsEngineType(c.GetType())) return;
+			// A component destroyed while its asset is built (a nested prefab that replaced it) is not filled.
+			if (IsEngineType(c.GetType()) || c.destroyed) return;
 			if (LooksUi(c.GetType())) c.gameObject.AddComponent(typeof(RectTransform));
 			foreach (var companions in Engine.Companions.Where(p => p.Key.IsInstanceOfType(c)))
 			{
