@@ -6,7 +6,6 @@ using Host;
 using Inventory;
 using Inventory.BuffCards;
 using Player;
-using TMPro;
 using Tutorial;
 using UI.Commands;
 using UnityEngine;
@@ -74,13 +73,13 @@ namespace Game.Tests
 
 			Game.Click("CategoryTab(Clone)");
 			Game.Wait(1f);
-			Assert.Equal(new[] { "Battle Gold +5", "Boss Attack +15", "Explore Gold +50" }, VisibleCards().OrderBy(n => n));
+			Assert.Equal(new[] { "Battle Gold +5", "Boss Attack +15", "Explore Gold +150" }, VisibleCards().OrderBy(n => n));
 
-			UnityEngine.Object.FindObjectOfType<TMP_InputField>().text = "explore";
-			Assert.Equal(new[] { "Explore Gold +50" }, VisibleCards());
-			UnityEngine.Object.FindObjectOfType<TMP_InputField>().text = "";
+			Game.Type("searchInput", "explore");
+			Assert.Equal(new[] { "Explore Gold +150" }, VisibleCards());
+			Game.Type("searchInput", "");
 			GameObject.Find("upgradeableCardsOnlyToggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-			Assert.Equal(new[] { "Explore Gold +50" }, VisibleCards());
+			Assert.Equal(new[] { "Explore Gold +150" }, VisibleCards());
 		}
 
 		[Fact]
@@ -99,7 +98,7 @@ namespace Game.Tests
 			Game.Wait(1f);
 			Game.Click("TutorialStep7");
 			Game.Wait(2f);
-			Assert.Equal(200d, quest.GoldBuffsQueryResult.BaseAndBuffsTotal);
+			Assert.Equal(300d, quest.GoldBuffsQueryResult.BaseAndBuffsTotal);
 			Assert.True(Player.ActiveItemBuffsCollection.IsBuffAppliedFromItem(Card("bc_explore_gold")));
 			Assert.Equal("bc_explore_gold", OnServer("cs_zone1_a").CustomData["ActiveCardID"]);
 
