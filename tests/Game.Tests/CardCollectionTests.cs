@@ -66,10 +66,14 @@ namespace Game.Tests
 		[Fact]
 		public void TheListShowsTheChosenCategorysCardsThatPassTheFilters()
 		{
-			StartOwning("zk1", "bc_explorer_explore", "bc_explore_gold", "bc_explore_gold");
+			StartOwning("zk1", "g_mage", "bc_explorer_explore", "bc_explore_gold", "bc_explore_gold");
 			Game.Click("EquipButton");
 			Game.Wait(2f);
 			Assert.Equal(new[] { "Explorer ADV +10" }, VisibleCards());
+			Game.Click("SubCategory(Clone)");
+			Game.Wait(1f);
+			Assert.Empty(VisibleCards());
+			Assert.Equal("Reach level 10.", GameObject.Find("slotGroupUnlockConditionText").GetComponent<TMPro.TextMeshProUGUI>().text);
 
 			Game.Click("CategoryTab(Clone)");
 			Game.Wait(1f);
