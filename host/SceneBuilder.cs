@@ -26,6 +26,7 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.THEATRE, TheatreScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -33,6 +34,7 @@ namespace Host
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
+			DailiesPrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)

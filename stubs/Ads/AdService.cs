@@ -1,6 +1,8 @@
 // Stand-in for the ad network's SDK (rewarded video and offerwall placements). Nothing is shown:
-// every placement is always ready, and showing one answers Finished on the next engine frame, as
-// if the player had watched it to the end.
+// while the network has ads to serve (HasFill), every placement is ready and showing one answers
+// Finished on the next engine frame, as if the player had watched it to the end; without ads no
+// placement is ready and showing one answers Failed. The environment variable ADS_NO_FILL=1
+// starts the network without ads.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,15 +20,27 @@ namespace Ads
 	{
 		private static readonly List<Action<AdResult>> showing = new List<Action<AdResult>>();
 
+		/// <summary>Stand-in only: whether the network has ads to serve (tests may set it).</summary>
+		public static bool HasFill = NoFillByEnvironment() == false;
+
 		static AdService()
 		{
 			Engine.Tick += Close;
-			Engine.Resetting += showing.Clear;
+			Engine.Resetting += () =>
+			{
+				showing.Clear();
+				HasFill = NoFillByEnvironment() == false;
+			};
+		}
+
+		private static bool NoFillByEnvironment()
+		{
+			return Environment.GetEnvironmentVariable("ADS_NO_FILL") == "1";
 		}
 
 		public static bool IsReady(string placementId)
 		{
-			return true;
+			return HasFill;
 		}
 
 		/// <summary>Shows the placement's ad; onClosed gets the result when it closes.</summary>
@@ -47,7 +61,7 @@ namespace Ads
 
 			for (int i = 0; i < closed.Count; i++)
 			{
-				closed[i](AdResult.Finished);
+				closed[i](HasFill ? AdResult.Finished : AdResult.Failed);
 			}
 		}
 	}

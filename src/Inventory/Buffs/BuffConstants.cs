@@ -25,7 +25,8 @@ namespace Inventory.Buffs
         public static Dictionary<BuffApplicationType, string> BUFF_APPLICATION_TYPE_TO_SYMBOL = new Dictionary<BuffApplicationType, string>()
         {
             { BuffApplicationType.Additive, "+" },
-            { BuffApplicationType.Multiplicative, "x" }
+            { BuffApplicationType.Multiplicative, "x" },
+            { BuffApplicationType.Percent, "x" }
         };
 
         /// <summary>
