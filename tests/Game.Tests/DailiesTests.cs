@@ -1,12 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
-using Dailies;
 using DIFramework;
 using Player;
 using Tutorial;
 using UI.Dailies;
 using UnityEngine;
 using Xunit;
+using GameHost = Host.GameHost;
 using Server = PlayFab.Server;
 
 namespace Game.Tests
@@ -16,9 +17,9 @@ namespace Game.Tests
 		[Fact]
 		public void TodaysRewardIsClaimedOnceAndItsGoldArrives()
 		{
-			PlayerModel player = StartWithDailiesUnlocked();
+			PlayerModel player = StartWithDailiesUnlocked(Host);
 			double gold = player.InventoryModel.GoldCurrencyAmount;
-			OpenDailies();
+			OpenDailies(Host);
 
 			Host.Click("claimButton");
 			Host.Wait(2f);
@@ -26,41 +27,43 @@ namespace Game.Tests
 			Assert.StartsWith("0,1,", Server.Session().ReadOnlyData["daily"].Value);
 
 			Host.Click("CloseButton");
-			OpenDailies();
+			OpenDailies(Host);
 			Assert.DoesNotContain("claimButton", Host.Show());
 		}
 
 		[Fact]
-		public void AfterTheCalendarsLastDayTheNextCalendarStartsAtDayOne()
+		public void AfterTheCalendarsLastDayTheNextSessionOffersTheNextCalendarsFirstDay()
 		{
-			PlayerModel player = StartWithDailiesUnlocked();
-			string lastDayClaimedYesterday = "0,5," + DateTime.UtcNow.AddDays(-1).ToShortDateString();
-			Server.SetData(Server.Session().ReadOnlyData, "daily", lastDayClaimedYesterday);
-			player.DailiesProgressModel = DailiesProgressModel.FromRaw(lastDayClaimedYesterday);
-			OpenDailies();
+			StartWithDailiesUnlocked(Host);
+			Server.SetData(Server.Session().ReadOnlyData, "daily", "0,5," + DateTime.UtcNow.AddDays(-1).ToShortDateString());
+			PlayFab.Players.Save();
+			Engine.Reset();
+			GameHost nextSession = new GameHost(TextWriter.Null);
+			PlayerModel player = StartWithDailiesUnlocked(nextSession);
+			OpenDailies(nextSession);
 
 			RewardListElemView first = UnityEngine.Object.FindObjectsOfType<RewardListElemView>().First(e => e.Day == 1);
 			Assert.Equal("daily_xp", first.BundleItemID);
-			Host.Click("claimButton");
-			Host.Wait(2f);
+			nextSession.Click("claimButton");
+			nextSession.Wait(2f);
 
 			Assert.StartsWith("1,1,", Server.Session().ReadOnlyData["daily"].Value);
 			Assert.StartsWith("1,1,", player.DailiesProgressModel.ToRaw());
 		}
 
-		private PlayerModel StartWithDailiesUnlocked()
+		private static PlayerModel StartWithDailiesUnlocked(GameHost host)
 		{
-			Host.Start();
-			Host.Wait(20f);
+			host.Start();
+			host.Wait(20f);
 			PlayerModel player = AppContext.Container.GetRegisteredInstance<PlayerModel>();
 			player.TutorialProgressData.CompleteStep(TutorialStep.OPEN_CHEST_7);
 			return player;
 		}
 
-		private void OpenDailies()
+		private static void OpenDailies(GameHost host)
 		{
-			Host.Click("DailyRewardsButton");
-			Host.Wait(2f);
+			host.Click("DailyRewardsButton");
+			host.Wait(2f);
 		}
 	}
 }

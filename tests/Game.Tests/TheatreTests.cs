@@ -5,8 +5,8 @@ using DIFramework;
 using Inventory;
 using Player;
 using Tutorial;
-using GameHost = Host.GameHost;
 using Xunit;
+using GameHost = Host.GameHost;
 using Server = PlayFab.Server;
 
 namespace Game.Tests
