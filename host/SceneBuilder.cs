@@ -27,6 +27,8 @@ namespace Host
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
 			{ AppSceneConstants.THEATRE, TheatreScene.Build },
+			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
+			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -36,6 +38,7 @@ namespace Host
 			ZonePrefabs.Declare();
 			DailiesPrefabs.Declare();
 			TutorialPrefabs.Declare();
+			VaultScene.Declare();
 		}
 
 		public static void Build(string sceneName)

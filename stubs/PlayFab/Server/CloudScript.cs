@@ -159,7 +159,10 @@ namespace PlayFab
 
 		// Chests
 
-		/// <summary>Grants the contents of up to ten of the player's chests of that ID; consumeTenChests then uses them up.</summary>
+		/// <summary>
+		/// Grants the items of up to ten of the player's chests of that ID, without their
+		/// currencies (the client credits none from this answer); consumeTenChests then uses them up.
+		/// </summary>
 		private static JsonObject OpenTenChests(Title title, Player player, JObject args)
 		{
 			string chestId = Arg<string>(args, "containerItemID");
@@ -169,7 +172,7 @@ namespace PlayFab
 			if (chest == null || chest.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, chestId + " is not a container.");
 			List<ItemInstance> granted = new List<ItemInstance>();
 			for (int i = 0; i < Math.Min(CHESTS_PER_MULTI_OPEN, held); i++) granted.AddRange(OpenContainer(title, player, chest));
-			return AnswerGranted(granted);
+			return AnswerGranted(PerInstance(granted));
 		}
 
 		private static JsonObject ConsumeTenChests(Title title, Player player, JObject args)
@@ -225,13 +228,13 @@ namespace PlayFab
 			return Answer(player.Balance("SL"));
 		}
 
-		/// <summary>Adds star points (SP); answers "granted:zoneID", the count the client adds to its total.</summary>
+		/// <summary>Adds star points (SP); answers "total:zoneID", the player's new star point total.</summary>
 		private static JsonObject GrantSkillPoints(Title title, Player player, JObject args)
 		{
 			int granted = Count(args, "val");
 			string zoneId = Arg<string>(args, "zoneID");
 			player.AddCurrency("SP", granted);
-			return Answer(granted + ":" + zoneId);
+			return Answer(player.Balance("SP") + ":" + zoneId);
 		}
 
 		/// <summary>
@@ -247,10 +250,10 @@ namespace PlayFab
 			{
 				throw Fail(PlayFabErrorCode.InvalidParams, "Star points data must be four counts: " + raw);
 			}
-			SetCustomData(guildian, "StarPoints", raw);
-			int totalSpent = player.Inventory.Where(i => i.CustomData != null && i.CustomData.ContainsKey("StarPoints"))
+			int totalSpent = raw.Split(',').Sum(int.Parse) + player.Inventory.Where(i => i != guildian && i.CustomData != null && i.CustomData.ContainsKey("StarPoints"))
 				.Sum(i => i.CustomData["StarPoints"].Split(',').Sum(int.Parse));
 			if (totalSpent > player.Balance("SP")) throw Fail(PlayFabErrorCode.InsufficientFunds, "Spent " + totalSpent + " star points of " + player.Balance("SP") + ".");
+			SetCustomData(guildian, "StarPoints", raw);
 			return Answer(raw);
 		}
 
