@@ -110,6 +110,16 @@ namespace UnityEngine
 		private static readonly HashSet<string> pressed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		private static int pressedFrame = -1;
 
+		static Input()
+		{
+			// A press is cleared only by a later read, so an engine reset forgets it too.
+			Engine.Resetting += () =>
+			{
+				pressed.Clear();
+				pressedFrame = -1;
+			};
+		}
+
 		/// <summary>Stand-in only: holds an axis (such as "Back") at 1 for the next frame.</summary>
 		public static void Press(string axisName)
 		{

@@ -1,5 +1,6 @@
 using Player;
 using Tutorial;
+using Tutorial.Commands;
 using UI.GuildianInfo;
 using UnityEngine;
 using Xunit;
@@ -53,6 +54,24 @@ namespace Game.Tests
 			Host.Wait(1f);
 
 			Assert.Equal(gold + 1000, player.InventoryModel.GoldCurrencyAmount);
+		}
+
+		[Fact]
+		public void AnUnfinishedTutorialRewindsToItsLastCriticalStep()
+		{
+			Host.Start();
+			Host.Wait(20f);
+			PlayerModel player = AppContext.Container.GetRegisteredInstance<PlayerModel>();
+			TutorialStep[] done = { TutorialStep.WELCOME_TO_GAME_0, TutorialStep.CLOSE_QUEST_UI_3, TutorialStep.DEFEAT_BOSS_6, TutorialStep.OPEN_CHEST_7, TutorialStep.EQUIP_CARD_9 };
+			player.TutorialProgressData = new TutorialProgressData();
+			foreach (TutorialStep step in done) player.TutorialProgressData.CompleteStep(step);
+			TutorialActionModel rewindPoint = null;
+
+			new RewindTutorialCMD(point => rewindPoint = point).Execute();
+
+			Assert.Equal(TutorialStep.OPEN_CHEST_7, rewindPoint.TutorialStep);
+			Assert.True(player.TutorialProgressData.IsStepComplete(TutorialStep.DEFEAT_BOSS_6));
+			Assert.False(player.TutorialProgressData.IsStepComplete(TutorialStep.EQUIP_CARD_9));
 		}
 	}
 }
