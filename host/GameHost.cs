@@ -2,7 +2,8 @@
 // their texts and buttons, `click NAME` presses the active Button (or touches the object that
 // takes pointer events, shown as [touch]) whose object name or path ends with NAME, `type NAME
 // TEXT` sets an input field, `toggle NAME` flips a toggle, `key NAME` presses a key or axis (such
-// as Back) for one frame, `quit` ends.
+// as Back) for one frame, `focus off|on` tells the game that the application lost or regained
+// focus, `quit` ends.
 using System;
 using System.Globalization;
 using System.IO;
@@ -56,6 +57,7 @@ namespace Host
 					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 					case "toggle": Toggle(parts[1]); break;
 					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
+					case "focus": Engine.Broadcast("OnApplicationFocus", parts[1] == "on"); Engine.Frame(FrameSeconds); break;
 					case "quit": Quit = true; break;
 					default: output.WriteLine("unknown command: " + parts[0]); break;
 				}
@@ -85,6 +87,8 @@ namespace Host
 
 		public void Click(string name)
 		{
+			// Unity delivers no input while the game has switched its EventSystem off (a camera tween).
+			if (EventSystem.current == null && Engine.LiveObjects().Any(g => g.GetComponent<EventSystem>() != null)) throw new InvalidOperationException("input is off for now (EventSystem disabled); wait and retry");
 			Button button = Find<Button>(name).FirstOrDefault(b => b.interactable);
 			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).FirstOrDefault() : null;
 			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);
@@ -117,7 +121,7 @@ namespace Host
 
 		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : class
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || ("/" + PathOf(g)).EndsWith("/" + name)))
 				.Select(g => g.GetComponent<T>()).Where(c => c != null);
 		}
 

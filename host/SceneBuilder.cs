@@ -26,6 +26,8 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
+			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
 
 		/// <summary>Components that the game's prefabs hold beside a component of the key type.</summary>
@@ -33,8 +35,10 @@ namespace Host
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
+			WorldMapPrefabs.Declare();
 			TutorialPrefabs.Declare();
 			SettingsPrefabs.Declare();
+			VaultScene.Declare();
 		}
 
 		public static void Build(string sceneName)

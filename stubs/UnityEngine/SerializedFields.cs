@@ -37,7 +37,8 @@ namespace UnityEngine
 			int depth;
 			depths.TryGetValue(c, out depth);
 			depths.Remove(c);
-			if (IsEngineType(c.GetType())) return;
+			// A component destroyed while its asset is built (a nested prefab that replaced it) is not filled.
+			if (IsEngineType(c.GetType()) || c.destroyed) return;
 			if (LooksUi(c.GetType())) c.gameObject.AddComponent(typeof(RectTransform));
 			foreach (var companions in Engine.Companions.Where(p => p.Key.IsInstanceOfType(c)))
 			{
@@ -100,6 +101,8 @@ namespace UnityEngine
 				depths[added] = depth + 1;
 				return added;
 			}
+			// A data asset's reference to another asset that its data leaves out is null, as in Unity.
+			if (owner == null && typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
