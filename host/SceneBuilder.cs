@@ -37,7 +37,9 @@ namespace Host
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
 			DailiesPrefabs.Declare();
+			WorldMapPrefabs.Declare();
 			TutorialPrefabs.Declare();
+			SettingsPrefabs.Declare();
 			VaultScene.Declare();
 		}
 
