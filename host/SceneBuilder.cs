@@ -28,6 +28,7 @@ namespace Host
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
 			{ AppSceneConstants.CARD_COLLECTION, CardScenes.BuildCardCollection },
 			{ AppSceneConstants.TRANSMUTE, CardScenes.BuildTransmute },
+			{ AppSceneConstants.THEATRE, TheatreScene.Build },
 			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
 			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
@@ -38,8 +39,10 @@ namespace Host
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
 			CardScenes.Declare();
+			DailiesPrefabs.Declare();
 			WorldMapPrefabs.Declare();
 			TutorialPrefabs.Declare();
+			SettingsPrefabs.Declare();
 			VaultScene.Declare();
 		}
 

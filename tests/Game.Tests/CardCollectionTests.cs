@@ -69,7 +69,7 @@ namespace Game.Tests
 			StartOwning("zk1", "g_mage", "bc_explorer_explore", "bc_explore_gold", "bc_explore_gold");
 			Game.Click("EquipButton");
 			Game.Wait(2f);
-			Assert.Equal(new[] { "Explorer ADV +10" }, VisibleCards());
+			Assert.Equal(new[] { "Explorer Explore +10" }, VisibleCards());
 			Game.Click("SubCategory(Clone)");
 			Game.Wait(1f);
 			Assert.Empty(VisibleCards());
