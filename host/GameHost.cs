@@ -2,7 +2,8 @@
 // their texts and buttons, `click NAME [N]` presses the active Button (or touches the object that
 // takes pointer events, shown as [touch]) whose object name or path ends with NAME (the Nth), `type NAME
 // TEXT` sets an input field, `toggle NAME` flips a toggle, `key NAME` presses a key or axis (such
-// as Back) for one frame, `quit` ends.
+// as Back) for one frame, `focus off|on` tells the game that the application lost or regained
+// focus, `quit` ends.
 using System;
 using System.Globalization;
 using System.IO;
@@ -56,6 +57,7 @@ namespace Host
 					case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
 					case "toggle": Toggle(parts[1]); break;
 					case "key": Input.Press(parts[1]); Engine.Frame(FrameSeconds); break;
+					case "focus": Engine.Broadcast("OnApplicationFocus", parts[1] == "on"); Engine.Frame(FrameSeconds); break;
 					case "quit": Quit = true; break;
 					default: output.WriteLine("unknown command: " + parts[0]); break;
 				}
@@ -113,8 +115,10 @@ namespace Host
 		public void Type(string name, string value)
 		{
 			InputField field = Find<InputField>(name).FirstOrDefault();
-			if (field == null) throw new InvalidOperationException("no active input field " + name);
-			field.text = value;
+			TMPro.TMP_InputField tmpField = field == null ? Find<TMPro.TMP_InputField>(name).FirstOrDefault() : null;
+			if (field == null && tmpField == null) throw new InvalidOperationException("no active input field " + name);
+			if (field != null) field.text = value;
+			else tmpField.text = value;
 			Engine.Frame(FrameSeconds);
 		}
 
@@ -134,6 +138,7 @@ namespace Host
 				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text.Replace("\n", "\\n") + "\"");
 				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text.Replace("\n", "\\n") + "\"");
 				else if (c is InputField f) parts.Append(" [input \"" + f.text + "\"]");
+				else if (c is TMPro.TMP_InputField tf) parts.Append(" [input \"" + tf.text + "\"]");
 				else if (c is Toggle tg) parts.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
 			}
 			return parts.ToString();

@@ -26,6 +26,9 @@ namespace Host
 					New<LoginCreateView>("LoginCreateView");
 				} },
 			{ AppSceneConstants.WORLD, () => Under<WorldSceneStartup>(New<AppSceneRoot>("AppSceneRoot"), "WorldSceneStartup") },
+			{ AppSceneConstants.CARD_COLLECTION, CardScenes.BuildCardCollection },
+			{ AppSceneConstants.TRANSMUTE, CardScenes.BuildTransmute },
+			{ AppSceneConstants.THEATRE, TheatreScene.Build },
 			{ AppSceneConstants.CHEST_INVENTORY, VaultScene.Build },
 			{ AppSceneConstants.GUILDIAN_RUINS, GuildianRuinsScene.Build },
 		};
@@ -35,10 +38,13 @@ namespace Host
 		{
 			Engine.Companions[typeof(TMProLocalizedText)] = new[] { typeof(TextMeshProUGUI) };
 			ZonePrefabs.Declare();
+			CardScenes.Declare();
+			DailiesPrefabs.Declare();
+			WorldMapPrefabs.Declare();
 			TutorialPrefabs.Declare();
+			SettingsPrefabs.Declare();
 			VaultScene.Declare();
 			StorePrefabs.Declare();
-			SettingsPrefabs.Declare();
 		}
 
 		public static void Build(string sceneName)
