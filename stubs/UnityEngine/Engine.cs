@@ -125,6 +125,7 @@ namespace UnityEngine
 			Resetting?.Invoke();
 			Time.Reset();
 			Input.Reset();
+			Random.Reset();
 			SceneManager.Reset();
 			Resources.Reset();
 			SerializedFields.Reset();

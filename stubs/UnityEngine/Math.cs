@@ -376,7 +376,10 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static readonly System.Random rng = new System.Random();
+		private static System.Random rng = new System.Random();
+
+		/// <summary>An engine reset starts the sequence again from a fixed seed, so a test's run repeats.</summary>
+		internal static void Reset() { rng = new System.Random(0); }
 
 		/// <summary>Max-exclusive, as in Unity; min when the range is empty.</summary>
 		public static int Range(int minInclusive, int maxExclusive)

@@ -23,7 +23,7 @@ namespace PlayFab
 	internal static partial class Server
 	{
 		private static readonly List<Action> answers = new List<Action>();
-		private static readonly System.Random random = new System.Random();
+		private static System.Random random = new System.Random();
 		private static string sessionPlayFabId;
 		private static bool changed;
 
@@ -93,6 +93,7 @@ namespace PlayFab
 			answers.Clear();
 			sessionPlayFabId = null;
 			ClockOffset = TimeSpan.Zero;
+			random = new System.Random(0);
 			Players.Forget();
 			Title.Forget();
 		}
