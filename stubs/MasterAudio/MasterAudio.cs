@@ -3,7 +3,6 @@
 // keeps what it is told (muted buses, playlist volume, current playlist clip, sounds played and
 // sounds still playing) and answers from it. Forgets everything when the engine is reset.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -11,16 +10,12 @@ namespace DarkTonic.MasterAudio
 	public static class MasterAudio
 	{
 		private static readonly HashSet<string> mutedBuses = new HashSet<string>();
-		private static readonly List<string> soundsPlayed = new List<string>();
-		private static readonly List<SoundGroupVariation> playing = new List<SoundGroupVariation>();
 
 		static MasterAudio()
 		{
 			Engine.Resetting += () =>
 			{
 				mutedBuses.Clear();
-				soundsPlayed.Clear();
-				playing.Clear();
 				PlaylistVolume = 1f;
 				PlaylistClip = null;
 			};
@@ -31,15 +26,6 @@ namespace DarkTonic.MasterAudio
 
 		/// <summary>Stand-in only: the playlist clip last triggered.</summary>
 		public static string PlaylistClip { get; private set; }
-
-		/// <summary>Stand-in only: every sound started, oldest first.</summary>
-		public static IReadOnlyList<string> SoundsPlayed { get { return soundsPlayed; } }
-
-		/// <summary>Stand-in only: sounds started with PlaySound and not stopped yet.</summary>
-		public static IReadOnlyList<string> SoundsPlaying { get { return playing.Select(v => v.SoundName).ToList(); } }
-
-		/// <summary>Stand-in only.</summary>
-		public static bool IsBusMuted(string busName) { return mutedBuses.Contains(busName); }
 
 		public static void MuteBus(string busName) { mutedBuses.Add(busName); }
 
@@ -53,21 +39,9 @@ namespace DarkTonic.MasterAudio
 			return true;
 		}
 
-		public static bool PlaySoundAndForget(string soundName)
-		{
-			soundsPlayed.Add(soundName);
-			return true;
-		}
+		public static bool PlaySoundAndForget(string soundName) { return true; }
 
-		public static PlaySoundResult PlaySound(string soundName)
-		{
-			soundsPlayed.Add(soundName);
-			var variation = new SoundGroupVariation(soundName);
-			playing.Add(variation);
-			return new PlaySoundResult(variation);
-		}
-
-		internal static void Stopped(SoundGroupVariation variation) { playing.Remove(variation); }
+		public static PlaySoundResult PlaySound(string soundName) { return new PlaySoundResult(new SoundGroupVariation()); }
 	}
 
 	public class PlaySoundResult
@@ -79,10 +53,6 @@ namespace DarkTonic.MasterAudio
 
 	public class SoundGroupVariation
 	{
-		internal SoundGroupVariation(string soundName) { SoundName = soundName; }
-
-		internal string SoundName { get; }
-
-		public void Stop(bool stopEndDetection) { MasterAudio.Stopped(this); }
+		public void Stop(bool stopEndDetection) { }
 	}
 }

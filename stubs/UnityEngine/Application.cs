@@ -8,7 +8,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { WindowsEditor, OSXPlayer, WindowsPlayer, IPhonePlayer, Android, WebGLPlayer, LinuxPlayer }
+	public enum RuntimePlatform { IPhonePlayer, Android, WebGLPlayer }
 
 	public static class Application
 	{

@@ -37,8 +37,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public string tag { get; set; } = "Untagged";
-
 		public Scene scene { get { return transform.root.gameObject.sceneRef; } }
 
 		public bool activeSelf { get { return active; } }
@@ -62,8 +60,6 @@ namespace UnityEngine
 			if (wasActive && !nowActive) Engine.Deactivated(this);
 			else if (!wasActive && nowActive) Engine.Activated(this);
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		internal void MoveToScene(Scene scene)
 		{

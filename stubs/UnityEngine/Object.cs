@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public string name { get; set; } = "";
 
-		public int GetInstanceID() { return instanceId; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && destroyed); }
@@ -30,8 +28,6 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-
-		public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
@@ -55,27 +51,7 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)SerializedFields.Clone(original, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)SerializedFields.Clone(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)SerializedFields.Clone(original, parent, worldPositionStays); }
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return Instantiate(original, position, rotation, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			T clone = (T)SerializedFields.Clone(original, parent, true);
-			Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return clone;
-		}
-
-		public static Object Instantiate(Object original) { return SerializedFields.Clone(original, null, false); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 

@@ -5,9 +5,9 @@ using System;
 namespace UnityEngine
 {
 	[Flags]
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionZ = 8 }
+	public enum RigidbodyConstraints { FreezePositionX = 2, FreezePositionZ = 8 }
 
-	public enum ForceMode { Force = 0, Impulse = 1 }
+	public enum ForceMode { Impulse = 1 }
 
 	public class Collider : Component
 	{

@@ -13,9 +13,9 @@ namespace UnityEngine
 
 	public enum FilterMode { Point = 0, Bilinear = 1 }
 
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureWrapMode { Clamp = 1 }
 
-	public enum FontStyle { Normal = 0, Bold = 1 }
+	public enum FontStyle { Bold = 1 }
 
 	public sealed class Camera : Behaviour
 	{

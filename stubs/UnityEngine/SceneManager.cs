@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 }
 
@@ -26,20 +25,12 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return SceneManager.NameOf(handle); } }
 
-		public bool isLoaded { get { return SceneManager.IsLoaded(handle); } }
-
-		public bool IsValid() { return handle != 0; }
-
 		public GameObject[] GetRootGameObjects()
 		{
 			int h = handle;
 			return Engine.LiveObjects().Where(g => g.transform.parent == null && g.sceneRef.handle == h).ToArray();
 		}
 
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
-		public override bool Equals(object other) { return other is Scene s && s.handle == handle; }
-		public override int GetHashCode() { return handle; }
 	}
 
 	public static class SceneManager
@@ -72,8 +63,6 @@ namespace UnityEngine.SceneManagement
 			return names.TryGetValue(handle, out n) ? n : null;
 		}
 
-		internal static bool IsLoaded(int handle) { return loaded.Contains(handle); }
-
 		public static Scene GetActiveScene() { return new Scene { handle = active }; }
 
 		public static bool SetActiveScene(Scene scene)
@@ -91,8 +80,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{

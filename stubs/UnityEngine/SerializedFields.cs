@@ -161,7 +161,6 @@ namespace UnityEngine
 			var go = new GameObject(source.name);
 			if (source.transform is RectTransform) go.AddComponent(typeof(RectTransform));
 			go.layer = source.layer;
-			go.tag = source.tag;
 			map[source] = go;
 			Transform st = source.transform, dt = go.transform;
 			map[st] = dt;
