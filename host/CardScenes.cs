@@ -21,6 +21,7 @@ using Transmute;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.SceneBuilder;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -172,21 +173,6 @@ namespace Host
 		{
 			UnityEngine.Object.DestroyImmediate(Get<Component>(owner, field).gameObject);
 			Set(owner, field, null);
-		}
-
-		private static T Get<T>(Component owner, string field)
-		{
-			return (T)Field(owner, field).GetValue(owner);
-		}
-
-		private static void Set(Component owner, string field, object value)
-		{
-			Field(owner, field).SetValue(owner, value);
-		}
-
-		private static FieldInfo Field(Component owner, string field)
-		{
-			return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		}
 	}
 }

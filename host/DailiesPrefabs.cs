@@ -1,10 +1,10 @@
 // How the daily rewards view's list entry holds its texts, as Unity's prefab file would: the day
 // text's token, and a text in the claimed and come-back-tomorrow badges.
-using System.Reflection;
 using Localization;
 using TMPro;
 using UI.Dailies;
 using UnityEngine;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -26,11 +26,6 @@ namespace Host
 			text.transform.SetParent(parent.transform, false);
 			text.AddComponent<TextMeshProUGUI>();
 			text.AddComponent<TMProLocalizedText>().Token = token;
-		}
-
-		private static T Get<T>(Component owner, string field)
-		{
-			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 	}
 }

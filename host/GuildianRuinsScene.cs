@@ -3,7 +3,6 @@
 // guildian type) and the nav (guildian list, star point purchase). The stand-in fills the rest
 // of their serialized fields.
 using System;
-using System.Reflection;
 using AppSceneManagement;
 using GuildianRuins;
 using GuildianRuins.Monolith;
@@ -17,6 +16,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.SceneBuilder;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -102,11 +102,6 @@ namespace Host
 			var text = Under<TMProLocalizedText>(parent, name);
 			text.Token = token;
 			return text;
-		}
-
-		private static void Set(Component owner, string field, object value)
-		{
-			owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 		}
 	}
 }

@@ -1,10 +1,10 @@
 // How the store's prefab (StoreUIView) arranges its objects, as Unity's prefab file would; the
 // stand-in fills the rest of its serialized fields.
-using System.Reflection;
 using Localization;
 using TMPro;
 using UI.Store;
 using UnityEngine;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -43,40 +43,6 @@ namespace Host
 			};
 			// The timer's text is the text on its own object.
 			Engine.Shapes[typeof(TimerTextView)] = c => Set(c, "timeText", c.GetComponent<TextMeshProUGUI>());
-		}
-
-		private static T Get<T>(Component owner, string field)
-		{
-			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
-		private static void Set(Component owner, string field, object value)
-		{
-			owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
-		}
-
-		private static Transform Holder(string name, Transform parent)
-		{
-			Transform holder = new GameObject(name, typeof(RectTransform)).transform;
-			holder.SetParent(parent, false);
-			return holder;
-		}
-
-		private static T Under<T>(Transform parent, string name) where T : Component
-		{
-			T child = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
-			child.transform.SetParent(parent, false);
-			return child;
-		}
-
-		private static void Move(Component child, Transform parent)
-		{
-			child.transform.SetParent(parent, false);
-		}
-
-		private static void Move(GameObject child, Transform parent)
-		{
-			child.transform.SetParent(parent, false);
 		}
 	}
 }

@@ -1,13 +1,13 @@
 // The Theatre scene, as Unity's scene holds it: the additive root and one TheatreSceneView, whose
 // messages hold their texts and buttons and whose fixed texts carry their localization tokens;
 // the stand-in fills the rest of the view's serialized fields.
-using System.Reflection;
 using AppSceneManagement;
 using Localization;
 using Theatre;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.SceneBuilder;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -42,11 +42,6 @@ namespace Host
 			TMProLocalizedText text = Under<TMPro.TextMeshProUGUI>(parent, name).gameObject.AddComponent<TMProLocalizedText>();
 			text.Token = token;
 			return text;
-		}
-
-		private static void Set(Component owner, string field, object value)
-		{
-			owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
 		}
 	}
 }

@@ -2,7 +2,6 @@
 // as Unity's prefab files would: the zone details pages are nested prefabs, the tabs are buttons
 // that each open their page, the prestige texts and buttons sit in the containers that the view
 // shows and hides, and the texts hold their tokens; the stand-in fills the rest of the fields.
-using System.Reflection;
 using BackButtonManager;
 using Localization;
 using OfflineProgress;
@@ -14,6 +13,7 @@ using UI.WorldMap.ZoneDetails.Pages;
 using UI.WorldMap.ZoneDetails.Pages.Prestige;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -85,11 +85,6 @@ namespace Host
 			T nested = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
 			nested.transform.SetParent(parent, false);
 			return nested;
-		}
-
-		private static T Get<T>(Component owner, string field) where T : class
-		{
-			return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner) as T;
 		}
 	}
 }

@@ -3,7 +3,6 @@
 // fills the rest of their serialized fields.
 using System;
 using System.Linq;
-using System.Reflection;
 using Inventory.Chests;
 using Localization;
 using TMPro;
@@ -15,6 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using World.Zones.Chests;
 using World.Zones.Quests;
+using static Host.Prefab;
 
 namespace Host
 {
@@ -107,35 +107,6 @@ namespace Host
 		private static Sprite Icon(string name)
 		{
 			return Resources.Load<Sprite>("UI/Icons/" + name);
-		}
-
-		private static T Get<T>(Component owner, string field)
-		{
-			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-		}
-
-		private static void Set(Component owner, string field, object value)
-		{
-			owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
-		}
-
-		private static Transform Holder(string name, Transform parent)
-		{
-			Transform holder = new GameObject(name, typeof(RectTransform)).transform;
-			holder.SetParent(parent, false);
-			return holder;
-		}
-
-		private static T Under<T>(Transform parent, string name) where T : Component
-		{
-			T child = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
-			child.transform.SetParent(parent, false);
-			return child;
-		}
-
-		private static void Move(Component child, Transform parent)
-		{
-			child.transform.SetParent(parent, false);
 		}
 	}
 }
