@@ -115,10 +115,8 @@ namespace Host
 		public void Type(string name, string value)
 		{
 			InputField field = Find<InputField>(name).FirstOrDefault();
-			TMPro.TMP_InputField tmpField = field == null ? Find<TMPro.TMP_InputField>(name).FirstOrDefault() : null;
-			if (field == null && tmpField == null) throw new InvalidOperationException("no active input field " + name);
-			if (field != null) field.text = value;
-			else tmpField.text = value;
+			if (field == null) throw new InvalidOperationException("no active input field " + name);
+			field.text = value;
 			Engine.Frame(FrameSeconds);
 		}
 
@@ -138,7 +136,6 @@ namespace Host
 				else if (c is TMPro.TMP_Text t && !string.IsNullOrEmpty(t.text)) parts.Append(" \"" + t.text.Replace("\n", "\\n") + "\"");
 				else if (c is Text ut && !string.IsNullOrEmpty(ut.text)) parts.Append(" \"" + ut.text.Replace("\n", "\\n") + "\"");
 				else if (c is InputField f) parts.Append(" [input \"" + f.text + "\"]");
-				else if (c is TMPro.TMP_InputField tf) parts.Append(" [input \"" + tf.text + "\"]");
 				else if (c is Toggle tg) parts.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
 			}
 			return parts.ToString();

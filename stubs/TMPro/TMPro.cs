@@ -32,29 +32,9 @@ namespace TMPro
 	{
 	}
 
-	public class TMP_InputField : Selectable
+	/// <summary>Holds its text and raises onValueChanged as the UI input field does.</summary>
+	public class TMP_InputField : UnityEngine.UI.InputField
 	{
-		[Serializable]
-		public class OnChangeEvent : UnityEvent<string>
-		{
-		}
-
-		private string content = "";
-		private OnChangeEvent changed = new OnChangeEvent();
-
-		public OnChangeEvent onValueChanged { get { return changed; } set { changed = value; } }
-
-		public string text
-		{
-			get { return content; }
-			set
-			{
-				string v = value ?? "";
-				if (content == v) return;
-				content = v;
-				changed.Invoke(v);
-			}
-		}
 	}
 
 	public class TMP_Dropdown : Selectable
