@@ -4,7 +4,6 @@ namespace Net.Services.Inventory
 	{
 		InternalServerError,
 		ContainerNotOwned,
-		VaultContainerNotFound,
 		ChestMeltingFailed,
 	}
 }
