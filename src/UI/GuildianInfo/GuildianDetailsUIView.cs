@@ -11,8 +11,6 @@ namespace UI.GuildianInfo
 	/// </summary>
 	public class GuildianDetailsUIView : MonoBehaviour
 	{
-		public const string VIEW_PREFAB_NAME = "GuildianDetailsUIView";
-
 		public Button CloseButton;
 		public TMPro.TextMeshProUGUI NameText;
 		public GameObject NewCardBadge;

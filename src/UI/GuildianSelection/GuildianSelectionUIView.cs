@@ -13,8 +13,6 @@ namespace UI.GuildianSelection
 	/// </summary>
 	public class GuildianSelectionUIView : MonoBehaviour
 	{
-		public const string VIEW_PREFAB_NAME = "GuildianSelectionUIView";
-
 		public event Action<GuildianItemModel> GuildianSelected;
 
 		public Button CloseButton;
