@@ -168,8 +168,7 @@ namespace PlayFab
 			string chestId = Arg<string>(args, "containerItemID");
 			int held = player.Inventory.Where(i => i.ItemId == chestId).Sum(i => i.RemainingUses ?? 1);
 			if (held == 0) throw Fail(PlayFabErrorCode.ItemNotOwned, "The player owns no " + chestId + ".");
-			CatalogItem chest = title.Item(chestId);
-			if (chest == null || chest.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, chestId + " is not a container.");
+			CatalogItem chest = ContainerOf(title, chestId);
 			List<ItemInstance> granted = new List<ItemInstance>();
 			for (int i = 0; i < Math.Min(CHESTS_PER_MULTI_OPEN, held); i++) granted.AddRange(OpenContainer(title, player, chest));
 			return AnswerGranted(PerInstance(granted));

@@ -272,8 +272,7 @@ namespace PlayFab
 		/// </summary>
 		public static List<ItemInstance> Grant(Title title, Player player, string itemId)
 		{
-			CatalogItem item = title.Item(itemId);
-			if (item == null) throw Fail(PlayFabErrorCode.ItemNotFound, "No catalog item " + itemId + ".");
+			CatalogItem item = CatalogItemOf(title, itemId);
 			int? uses = item.Consumable != null && item.Consumable.UsageCount > 0 ? (int?)item.Consumable.UsageCount : null;
 			ItemInstance instance = uses != null && item.IsStackable ? player.Inventory.FirstOrDefault(i => i.ItemId == itemId && i.RemainingUses != null) : null;
 			if (instance != null)
@@ -300,12 +299,31 @@ namespace PlayFab
 			List<ItemInstance> all = new List<ItemInstance> { granted };
 			if (item.Bundle != null)
 			{
-				IEnumerable<string> contents = (item.Bundle.BundledItems ?? new List<string>())
-					.Concat((item.Bundle.BundledResultTables ?? new List<string>()).Select(t => title.Roll(t, random)));
-				foreach (string content in contents.ToList()) all.AddRange(Grant(title, player, content));
+				foreach (string content in Contents(title, item.Bundle.BundledItems, item.Bundle.BundledResultTables)) all.AddRange(Grant(title, player, content));
 				AddCurrencies(player, item.Bundle.BundledVirtualCurrencies);
 			}
 			return all;
+		}
+
+		private static CatalogItem CatalogItemOf(Title title, string itemId)
+		{
+			CatalogItem item = title.Item(itemId);
+			if (item == null) throw Fail(PlayFabErrorCode.ItemNotFound, "No catalog item " + itemId + ".");
+			return item;
+		}
+
+		/// <summary>The catalog item of a container, or fails with InvalidParams.</summary>
+		public static CatalogItem ContainerOf(Title title, string itemId)
+		{
+			CatalogItem item = title.Item(itemId);
+			if (item == null || item.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, itemId + " is not a container.");
+			return item;
+		}
+
+		/// <summary>The item IDs that a bundle or a container gives: its items, then one roll of each result table.</summary>
+		private static List<string> Contents(Title title, List<string> items, List<string> resultTables)
+		{
+			return (items ?? new List<string>()).Concat((resultTables ?? new List<string>()).Select(t => title.Roll(t, random))).ToList();
 		}
 
 		private static void AddCurrencies(Player player, Dictionary<string, uint> currencies)
@@ -319,8 +337,7 @@ namespace PlayFab
 			Player player = Session();
 			Title title = TitleOf(player.TitleId);
 			title.CheckCatalogVersion(request.CatalogVersion);
-			CatalogItem item = title.Item(request.ItemId);
-			if (item == null) throw Fail(PlayFabErrorCode.ItemNotFound, "No catalog item " + request.ItemId + ".");
+			CatalogItem item = CatalogItemOf(title, request.ItemId);
 			Dictionary<string, uint> prices = item.VirtualCurrencyPrices;
 			if (request.StoreId != null)
 			{
@@ -344,8 +361,7 @@ namespace PlayFab
 			Player player = Session();
 			Title title = TitleOf(player.TitleId);
 			title.CheckCatalogVersion(catalogVersion);
-			CatalogItem item = title.Item(container.ItemId);
-			if (item == null || item.Container == null) throw Fail(PlayFabErrorCode.InvalidParams, container.ItemId + " is not a container.");
+			CatalogItem item = ContainerOf(title, container.ItemId);
 			player.Consume(container, 1);
 			List<ItemInstance> granted = OpenContainer(title, player, item);
 			AddCurrencies(player, item.Container.VirtualCurrencyContents);
@@ -359,9 +375,7 @@ namespace PlayFab
 		/// <summary>Grants a container's items and result tables (its currencies are the caller's to add).</summary>
 		public static List<ItemInstance> OpenContainer(Title title, Player player, CatalogItem container)
 		{
-			List<string> contents = (container.Container.ItemContents ?? new List<string>())
-				.Concat((container.Container.ResultTableContents ?? new List<string>()).Select(t => title.Roll(t, random))).ToList();
-			return contents.SelectMany(id => Grant(title, player, id)).ToList();
+			return Contents(title, container.Container.ItemContents, container.Container.ResultTableContents).SelectMany(id => Grant(title, player, id)).ToList();
 		}
 
 		/// <summary>
