@@ -163,8 +163,7 @@ namespace Host
 		private static void Part(Component owner, string name, Transform parent)
 		{
 			FieldInfo field = Field(owner, name);
-			GameObject part = new GameObject(name, typeof(RectTransform));
-			part.transform.SetParent(parent, false);
+			GameObject part = Holder(name, parent).gameObject;
 			field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(field.FieldType));
 		}
 

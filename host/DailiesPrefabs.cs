@@ -22,10 +22,7 @@ namespace Host
 
 		private static void Text(GameObject parent, string name, string token)
 		{
-			GameObject text = new GameObject(name, typeof(RectTransform));
-			text.transform.SetParent(parent.transform, false);
-			text.AddComponent<TextMeshProUGUI>();
-			text.AddComponent<TMProLocalizedText>().Token = token;
+			Under<TextMeshProUGUI>(parent.transform, name).gameObject.AddComponent<TMProLocalizedText>().Token = token;
 		}
 	}
 }

@@ -122,7 +122,7 @@ namespace Host
 
 		private static System.Collections.Generic.IEnumerable<T> Find<T>(string name) where T : class
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy && (g.name == name || ("/" + PathOf(g)).EndsWith("/" + name)))
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy && ("/" + PathOf(g)).EndsWith("/" + name))
 				.Select(g => g.GetComponent<T>()).Where(c => c != null);
 		}
 

@@ -82,9 +82,7 @@ namespace Host
 			Transform parent = shallow.transform.parent;
 			string name = shallow.name;
 			Object.DestroyImmediate(shallow.gameObject);
-			T nested = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
-			nested.transform.SetParent(parent, false);
-			return nested;
+			return Under<T>(parent, name);
 		}
 	}
 }
