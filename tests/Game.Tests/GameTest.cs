@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using Host;
+using UI.Commands;
 using UnityEngine;
+using World;
+using World.Zones;
+using World.Zones.Quests;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,6 +27,27 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 			Engine.Reset();
 			Host = new GameHost(TextWriter.Null);
+		}
+
+		/// <summary>Starts the game and waits until a new player is in zone0.</summary>
+		protected ZoneController StartInZone0()
+		{
+			Host.Start();
+			Host.Wait(20f);
+			return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
+		}
+
+		/// <summary>Buys a node's quest as the quest view does, and updates the nodes it unlocks.</summary>
+		protected static void Buy(ZoneController zone, QuestNodeModel node)
+		{
+			new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
+			new UpdateQuestNodePrereqsCMD(zone, node).Execute();
+		}
+
+		/// <summary>Buys every quest of the zone, in order, up to its boss.</summary>
+		protected static void BuyAll(ZoneController zone)
+		{
+			foreach (QuestNodeModel node in zone.ZoneModel.AllQuestNodeModelsInZone) Buy(zone, node);
 		}
 
 		public void Dispose()

@@ -10,10 +10,8 @@ using Inventory.Guildians;
 using Net.Services.Inventory;
 using Player;
 using Tutorial;
-using UI.Commands;
 using UI.Hud;
 using World;
-using World.Zones.Quests;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -110,12 +108,7 @@ namespace Game.Tests
 			Host.Start();
 			Host.Wait(20f);
 			InventoryModel inventory = Grant(2);
-			var zone = AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
-			foreach (QuestNodeModel node in zone.ZoneModel.AllQuestNodeModelsInZone)
-			{
-				new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
-				new UpdateQuestNodePrereqsCMD(zone, node).Execute();
-			}
+			BuyAll(AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController);
 			Host.Wait(60f);
 
 			Assert.Equal(3, inventory.TotalStarPointsCurrency);

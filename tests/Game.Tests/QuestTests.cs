@@ -5,8 +5,6 @@ using BuyMultiple;
 using DIFramework;
 using Inventory;
 using Player;
-using UI.Commands;
-using World;
 using World.Zones;
 using World.Zones.Quests;
 using Xunit;
@@ -85,26 +83,10 @@ namespace Game.Tests
 			get { return AppContext.Container.GetRegisteredInstance<PlayerModel>().InventoryModel; }
 		}
 
-		private ZoneController StartInZone0()
-		{
-			Host.Start();
-			Host.Wait(20f);
-			return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
-		}
-
 		private void BeatZone0sBoss()
 		{
 			BuyAll(StartInZone0());
 			Host.Wait(60f);
-		}
-
-		private static void BuyAll(ZoneController zone)
-		{
-			foreach (QuestNodeModel node in zone.ZoneModel.AllQuestNodeModelsInZone)
-			{
-				new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
-				new UpdateQuestNodePrereqsCMD(zone, node).Execute();
-			}
 		}
 	}
 }

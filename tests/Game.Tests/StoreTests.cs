@@ -8,13 +8,11 @@ using PlayFab;
 using PlayFab.ClientModels;
 using Player;
 using ShowcaseStoreItem;
-using UI.Commands;
 using UI.Hud;
 using UI.Store;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using World;
-using World.Zones;
 using World.Zones.Quests;
 using Xunit;
 
@@ -114,14 +112,7 @@ namespace Game.Tests
 			Title title = Title.Get(PlayFabSettings.TitleId = "DEV_TITLE_ID");
 			title.Catalog.Add(new CatalogItem { ItemId = id, ItemClass = "Bundle", DisplayName = "Showcase", CatalogVersion = title.CatalogVersion, Bundle = new CatalogItemBundleInfo { BundledItems = new List<string>() }, CustomData = "{\"IsOneTimeBundle\":\"1\",\"TimeLimitForBundle\":\"3600\"}" });
 			title.Stores["store-01"].Add(new StoreItem { ItemId = id, VirtualCurrencyPrices = new Dictionary<string, uint> { { "RM", 199 } } });
-			Host.Start();
-			Host.Wait(20f);
-			ZoneController zone0 = AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
-			foreach (QuestNodeModel node in zone0.ZoneModel.AllQuestNodeModelsInZone)
-			{
-				new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
-				new UpdateQuestNodePrereqsCMD(zone0, node).Execute();
-			}
+			BuyAll(StartInZone0());
 			Host.Wait(60f);
 			QuestNodeModel awaited = AppContext.Container.GetRegisteredInstance<WorldController>().GetZoneControllerByID("zone1").ZoneModel.AllQuestNodeModelsInZone[1];
 			awaited.CurrentQuestModel = awaited.AvailableQuestModels[0];

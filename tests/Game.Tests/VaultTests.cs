@@ -8,12 +8,9 @@ using PlayFab;
 using PlayFab.ClientModels;
 using Player;
 using Tutorial;
-using UI.Commands;
 using UI.FirstTimeItem;
 using UI.GuildianInfo;
 using UnityEngine;
-using World;
-using World.Zones;
 using Xunit;
 
 namespace Game.Tests
@@ -136,14 +133,7 @@ namespace Game.Tests
 		[Fact]
 		public void AZoneKeysFirstTimeRewardsAreGrantedShownAndTheNewGuildianIsDetailed()
 		{
-			Host.Start();
-			Host.Wait(20f);
-			ZoneController zone = AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
-			foreach (var node in zone.ZoneModel.AllQuestNodeModelsInZone)
-			{
-				new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
-				new UpdateQuestNodePrereqsCMD(zone, node).Execute();
-			}
+			BuyAll(StartInZone0());
 			Host.Wait(60f);
 
 			Assert.True(AppContext.Container.GetRegisteredInstance<FirstTimeItemUIController>().IsViewVisible);

@@ -128,12 +128,6 @@ namespace Game.Tests
 			get { return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController.ID; }
 		}
 
-		private void StartInZone0()
-		{
-			Host.Start();
-			Host.Wait(20f);
-		}
-
 		/// <summary>Starts in zone0 with the tutorial past the step that opens the map button.</summary>
 		private void StartWithMap()
 		{

@@ -51,7 +51,7 @@ namespace Game.Tests
 		public void BeatingZone0sBossUnlocksZone1()
 		{
 			ZoneController zone = StartInZone0();
-			foreach (QuestNodeModel node in zone.ZoneModel.AllQuestNodeModelsInZone) Buy(zone, node);
+			BuyAll(zone);
 			WorldController world = AppContext.Container.GetRegisteredInstance<WorldController>();
 			Assert.Null(world.GetZoneControllerByID("zone1"));
 
@@ -113,19 +113,6 @@ namespace Game.Tests
 			PlayFab.Player stored = PlayFab.Players.Find(player.playFabID);
 			Assert.Equal(30, stored.Balance("GM"));
 			Assert.Equal("7", stored.OwnedItem("zk0").CustomData["GildingData"]);
-		}
-
-		private ZoneController StartInZone0()
-		{
-			Host.Start();
-			Host.Wait(20f);
-			return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
-		}
-
-		private static void Buy(ZoneController zone, QuestNodeModel node)
-		{
-			new PurchaseQuestCMD(node, node.AvailableQuestModels[0]).Execute();
-			new UpdateQuestNodePrereqsCMD(zone, node).Execute();
 		}
 	}
 }
