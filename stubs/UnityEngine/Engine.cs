@@ -19,6 +19,8 @@ namespace UnityEngine
 		private static readonly Dictionary<Component, ComponentState> states = new Dictionary<Component, ComponentState>();
 		private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		private static readonly HashSet<Component> unbuilt = new HashSet<Component>();
+		/// <summary>Behaviours that have woken and not started yet, in the order they woke.</summary>
+		private static readonly List<Behaviour> unstarted = new List<Behaviour>();
 		private static List<Component> buildBatch;
 
 		/// <summary>Tweens and other per-frame stand-ins hook in here; run after coroutines.</summary>
@@ -121,6 +123,7 @@ namespace UnityEngine
 			states.Clear();
 			pendingDestroys.Clear();
 			unbuilt.Clear();
+			unstarted.Clear();
 			Coroutines.Clear();
 			Resetting?.Invoke();
 			Time.Reset();
@@ -158,12 +161,14 @@ namespace UnityEngine
 		{
 			for (int guard = 0; guard < 100; guard++)
 			{
-				var pending = Behaviours().Where(b => !b.destroyed && b.enabled && State(b).Awoken && !State(b).Started).ToList();
+				unstarted.RemoveAll(b => b.destroyed);
+				var pending = unstarted.Where(b => b.enabled && b.gameObject.activeInHierarchy).ToList();
 				if (pending.Count == 0) return;
 				foreach (Behaviour b in pending)
 				{
 					if (b.destroyed || !b.enabled || !b.gameObject.activeInHierarchy || State(b).Started) continue;
 					State(b).Started = true;
+					unstarted.Remove(b);
 					Call(b, "Start");
 				}
 			}
@@ -188,6 +193,7 @@ namespace UnityEngine
 			if (!s.Awoken)
 			{
 				s.Awoken = true;
+				if (c is Behaviour woken) unstarted.Add(woken);
 				Call(c, "Awake");
 			}
 			if (c is Behaviour b && b.enabled && !s.Enabled && !c.destroyed && c.gameObject.activeInHierarchy)
