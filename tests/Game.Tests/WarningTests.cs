@@ -1,3 +1,4 @@
+using System.IO;
 using PlayFab;
 using Player;
 using UI.Error;
@@ -15,8 +16,17 @@ namespace Game.Tests
 			Host.Wait(20f);
 			PlayerModel player = AppContext.Container.GetRegisteredInstance<PlayerModel>();
 			int timestampBefore = player.LastSaveGameData.Timestamp;
-			Title.Get(PlayFabSettings.TitleId).TitleData["TITLE_DATA_VERSION"] = "02";
-			Host.Wait(300f);
+			string titleFile = Title.FilePath(PlayFabSettings.TitleId);
+			string titleText = File.ReadAllText(titleFile);
+			try
+			{
+				File.WriteAllText(titleFile, titleText.Replace("\"TITLE_DATA_VERSION\": \"01\"", "\"TITLE_DATA_VERSION\": \"02\""));
+				Host.Wait(300f);
+			}
+			finally
+			{
+				File.WriteAllText(titleFile, titleText);
+			}
 
 			WarningUIView warning = Object.FindObjectOfType<WarningUIView>();
 			Assert.Contains("New version: 02", warning.warningMessage.text);

@@ -27,6 +27,7 @@ namespace PlayFab
 		public Dictionary<string, int> ChestMeltGems = new Dictionary<string, int>();
 
 		private static Title loaded;
+		private static DateTime loadedWriteTime;
 
 		internal class ResultTableNode
 		{
@@ -41,13 +42,15 @@ namespace PlayFab
 			return Path.Combine(System.AppContext.BaseDirectory, "PlayFab", "Titles", titleId + ".json");
 		}
 
-		/// <summary>The title of that ID, read once from its file; null when there is no such file.</summary>
+		/// <summary>The title of that ID as its file holds it now (read again when the file was written
+		/// since); null when there is no such file.</summary>
 		public static Title Get(string titleId)
 		{
 			if (string.IsNullOrEmpty(titleId)) return null;
-			if (loaded != null && loaded.TitleId == titleId) return loaded;
 			string path = FilePath(titleId);
 			if (!File.Exists(path)) return null;
+			DateTime writeTime = File.GetLastWriteTimeUtc(path);
+			if (loaded != null && loaded.TitleId == titleId && loadedWriteTime == writeTime) return loaded;
 			// A catalog item's CustomData may be written as a JSON object; PlayFab serves it as text.
 			JObject file = JObject.Parse(File.ReadAllText(path));
 			foreach (JToken item in file["Catalog"] ?? new JArray())
@@ -56,6 +59,7 @@ namespace PlayFab
 			}
 			loaded = file.ToObject<Title>();
 			loaded.TitleId = titleId;
+			loadedWriteTime = writeTime;
 			foreach (CatalogItem item in loaded.Catalog) item.CatalogVersion = loaded.CatalogVersion;
 			return loaded;
 		}
