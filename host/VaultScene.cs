@@ -1,13 +1,17 @@
 // The vault's scene ("ChestInventory"), as Unity's scene holds it: the additive root, the
 // ChestInventorySceneView with its chest stack template, reward grid (with its reward cell
-// template), melting pit and camera spots, and the camera named "ChestInventoryCamera" that the
-// code looks for. The stand-in fills the rest of the view's serialized fields.
+// template), melt view (its confirm dialog holding the confirm buttons and text), melting pit and
+// camera spots, and the camera named "ChestInventoryCamera" that the code looks for. The stand-in
+// fills the rest of the view's serialized fields.
 using AppSceneManagement;
 using ChestInventory;
+using ChestInventory.Melting;
 using Inventory.BuffCards;
 using Localization;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
+using static Host.Prefab;
 using static Host.SceneBuilder;
 
 namespace Host
@@ -28,6 +32,12 @@ namespace Host
 			ChestInventorySceneView view = New<ChestInventorySceneView>("ChestInventorySceneView");
 			view.ChestInventoryCamera = Under<Camera>(view, "ChestInventoryCamera");
 			Under<ChestInventoryView>(view, "ChestInventoryView");
+			view.MeltChestsUIView = Under<MeltChestsUIView>(view, "MeltChestsUIView");
+			Transform confirmDialog = Holder("ConfirmDialogGameObject", view.MeltChestsUIView.transform);
+			view.MeltChestsUIView.ConfirmDialogGameObject = confirmDialog.gameObject;
+			view.MeltChestsUIView.ConfirmMeltButton = Under<Button>(confirmDialog, "ConfirmMeltButton");
+			view.MeltChestsUIView.CancelMeltButton = Under<Button>(confirmDialog, "CancelMeltButton");
+			view.MeltChestsUIView.ConfirmationChestsNameText = Under<TextMeshProUGUI>(confirmDialog, "ConfirmationChestsNameText");
 			view.RewardsGridView = Under<RewardsGridView>(view, "RewardsGridView");
 			Under<RewardView>(view.RewardsGridView, "RewardView");
 			view.RewardsGridView.ContinueText = Under<TextMeshProUGUI>(view.RewardsGridView, "ContinueText");

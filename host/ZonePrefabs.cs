@@ -7,6 +7,7 @@ using Inventory.Chests;
 using Localization;
 using TMPro;
 using UI.City;
+using UI.FirstTimeItem;
 using UI.Hud;
 using UI.Quests;
 using UI.Zone;
@@ -51,6 +52,12 @@ namespace Host
 					.Select(t => new QuestTypeToSpritePair { QuestType = t, QuestTypeIcon = Icon("questtype_" + t) }).ToArray();
 				quest.QuestParametertoSpritePair = Enum.GetValues(typeof(QuestParameter)).Cast<QuestParameter>().Where(p => p != QuestParameter.None)
 					.Select(p => new QuestParameterToSpritePair { QuestParameter = p, QuestParametersIcon = Icon("questparameter_" + p) }).ToArray();
+			};
+			// The first-time item view's bonus items sit in a row of their own, which the view hides and scales in.
+			Engine.Shapes[typeof(FirstTimeItemUIView)] = c =>
+			{
+				var firstTimeItem = (FirstTimeItemUIView)c;
+				Move(firstTimeItem.AdditionalItemViewRef, Holder("AdditionalItems", firstTimeItem.transform));
 			};
 			// A chest is a model; the one thrown onto a zone ("Chests/chestN_zone") also animates there.
 			Engine.Companions[typeof(ChestView)] = new[] { typeof(MeshFilter) };

@@ -122,7 +122,7 @@ namespace Inventory
                     if (string.IsNullOrEmpty(completedFirstTimeItemCollections[i].FirstTimeItemIDs[k])) continue;
                     
                     var item = catalogModel.GetItemByID(completedFirstTimeItemCollections[i].FirstTimeItemIDs[k]);
-                    RawGrantedItem newItem = new RawGrantedItem(item.ID, item.InstanceID, 1, 1);
+                    RawGrantedItem newItem = new RawGrantedItem(item.ID, completedFirstTimeItemCollections[i].InstanceIDs[k], 1, 1);
                     // The catalog entry is cloned because InventoryModel throws on models flagged
                     // IsCatalogItem. Each item is added with a count of 1.
                     playerInventoryModel.AddItemFromRawData(item.Clone(), newItem);

@@ -131,12 +131,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AZoneKeysFirstTimeRewardsAreGrantedShownAndTheNewGuildianIsDetailed()
+		public void AZoneKeysFirstTimeRewardsAreShownBesideItTheNewGuildianIsDetailedAndTheChestMelts()
 		{
 			BuyAll(StartInZone0());
 			Host.Wait(60f);
 
 			Assert.True(AppContext.Container.GetRegisteredInstance<FirstTimeItemUIController>().IsViewVisible);
+			Assert.Equal(2, Object.FindObjectsOfType<AdditionalItemView>().Length);
 			Assert.NotNull(Inventory.GetItemByID("chest_1"));
 			Assert.NotNull(Owned("g_mage"));
 			Host.Click("CloseButton");
@@ -146,6 +147,23 @@ namespace Game.Tests
 
 			Assert.True(AppContext.Container.GetRegisteredInstance<GuildianDetailsUIController>().IsViewVisible);
 			Assert.Equal("Mage", Object.FindObjectOfType<GuildianDetailsUIView>().NameText.text);
+
+			// The first-time Common Chest melts in the same session, once its stack is picked.
+			Host.Click("GuildianDetailsUIView(Clone)/CloseButton");
+			AppContext.Container.GetRegisteredInstance<PlayerModel>().TutorialProgressData.CompleteStep(TutorialStep.DEFEAT_BOSS_6);
+			Host.Wait(3f);
+			Host.Click("VaultButton");
+			Host.Wait(3f);
+			Host.Click("MeltChestsButton");
+			Host.Wait(1f);
+			Assert.Throws<System.InvalidOperationException>(() => Host.Click("ConfirmMeltButton"));
+			Host.Click("chestStackListElemViewReference(Clone)");
+			Host.Click("ConfirmMeltButton");
+			Host.Wait(5f);
+
+			Assert.Null(Inventory.GetItemByID("chest_1"));
+			Assert.DoesNotContain(Players.All[0].Inventory, i => i.ItemId == "chest_1");
+			Assert.Equal(50 + 2, Inventory.GemsCurrencyAmount);
 		}
 
 		/// <summary>Starts a player past the vault's tutorial gate, holding that many chests, in the vault.</summary>
@@ -156,6 +174,7 @@ namespace Game.Tests
 			AppContext.Container.GetRegisteredInstance<PlayerModel>().TutorialProgressData.CompleteStep(TutorialStep.DEFEAT_BOSS_6);
 			InventoryService inventoryService = AppContext.Container.GetRegisteredInstance<InventoryService>();
 			for (int i = 0; i < chests; i++) inventoryService.GrantItem(CHEST);
+			AppContext.Container.GetRegisteredInstance<PlayerModel>().TutorialProgressData.CompleteStep(TutorialStep.DEFEAT_BOSS_6);
 			Host.Wait(3f);
 			Host.Click("VaultButton");
 			Host.Wait(3f);
