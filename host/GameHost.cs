@@ -93,12 +93,20 @@ namespace Host
 			Button button = Find<Button>(name).Where(b => b.interactable).Skip(nth - 1).FirstOrDefault();
 			IPointerUpHandler pressable = button == null ? Find<IPointerUpHandler>(name).Skip(nth - 1).FirstOrDefault() : null;
 			if (button == null && pressable == null) throw new InvalidOperationException("no active button " + name);
-			if (button != null) button.onClick.Invoke();
-			else
+			try
 			{
-				// A touch on an object that takes pointer events, such as a quest node in a zone.
-				(pressable as IPointerDownHandler)?.OnPointerDown(new PointerEventData());
-				pressable.OnPointerUp(new PointerEventData());
+				if (button != null) button.onClick.Invoke();
+				else
+				{
+					// A touch on an object that takes pointer events, such as a quest node in a zone.
+					(pressable as IPointerDownHandler)?.OnPointerDown(new PointerEventData());
+					pressable.OnPointerUp(new PointerEventData());
+				}
+			}
+			catch (Exception e)
+			{
+				// Unity's event system logs an exception that a listener throws and goes on.
+				Debug.LogException(e);
 			}
 			Engine.Frame(FrameSeconds);
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the Android device's local notification service: it keeps the notifications it
 // is asked to schedule, gives each a new id (counting from 1), and cancels them by id or all at
-// once. Nothing is shown. Everything is forgotten when the engine is reset.
+// once. Each notification scheduled or cancelled is printed to the log, as the device would show it.
+// Everything is forgotten when the engine is reset.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -44,18 +45,20 @@ namespace AndroidNotifications
 		{
 			notification.Id = ++lastId;
 			scheduled.Add(notification);
+			Debug.Log("Android notification " + notification.Id + " scheduled for " + notification.FireTime + ": " + notification.Title + " - " + notification.Message);
 			return notification.Id;
 		}
 
 		/// <summary>An id that is not scheduled is ignored.</summary>
 		public static void Cancel(int id)
 		{
-			scheduled.RemoveAll(n => n.Id == id);
+			if (scheduled.RemoveAll(n => n.Id == id) > 0) Debug.Log("Android notification " + id + " cancelled");
 		}
 
 		public static void CancelAll()
 		{
 			scheduled.Clear();
+			Debug.Log("Android notifications: all cancelled");
 		}
 	}
 }
