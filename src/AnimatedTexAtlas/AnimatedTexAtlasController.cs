@@ -188,10 +188,9 @@ namespace AnimatedTexAtlas {
 
 			isUpdateRequired = false;
 
-			// Stops at the first empty slot, so views in slots after a freed gap are not refreshed
-			// until that gap is filled.
-			for( int i = 0; i < pixelIndexToTexAtlasView.Length && pixelIndexToTexAtlasView[i] != null; i++ ) {
-				if( pixelIndexToTexAtlasView[i].IsDirty ) {
+			// Empty slots are skipped, so views in slots after a freed gap are still refreshed.
+			for( int i = 0; i < pixelIndexToTexAtlasView.Length; i++ ) {
+				if( pixelIndexToTexAtlasView[i] != null && pixelIndexToTexAtlasView[i].IsDirty ) {
 					lookUpPixels[i] = pixelIndexToTexAtlasView[i].ShaderPixelData;
 					pixelIndexToTexAtlasView[i].IsDirty = false;
 				}
