@@ -100,7 +100,7 @@ namespace AnimatedTexAtlas {
 				return endFrameIndex;
 			}
 			set {
-				if( value == endFrameIndex ) {
+				if( value == endFrameIndex && ShaderPixelData.g != 0 ) {
 					return;
 				}
 
@@ -274,10 +274,11 @@ namespace AnimatedTexAtlas {
 		}
 
 		public void SetLookupIndex( int index, int lookUpTextureDimension, float meshScale ) {
+			int previousIndex = TextureLookupIndex;
 			TextureLookupIndex = index;
 
-			// The mesh is built only the first time, when no MeshFilter has been cached yet.
-			if( _meshFilter == null ) {
+			// The mesh is built the first time, when no MeshFilter has been cached yet, and rebuilt when the slot changes.
+			if( _meshFilter == null || index != previousIndex ) {
 				MeshFilter.mesh = createQuadMesh( index, lookUpTextureDimension, meshScale );
 			}
 		}
