@@ -189,9 +189,9 @@ namespace AnimatedTextureAtlas
 			// Cleared before the rebuild. An animation that changes afterwards raises the flag
 			// again through Updated.
 			isUpdateRequired = false;
-			for(int i=0; (pixelIndexToTexAtlasAnims[i] != null) && (i < pixelIndexToTexAtlasAnims.Length); ++i)
+			for(int i=0; i < pixelIndexToTexAtlasAnims.Length; ++i)
 			{
-				if(pixelIndexToTexAtlasAnims[i].IsDirty)
+				if(pixelIndexToTexAtlasAnims[i] != null && pixelIndexToTexAtlasAnims[i].IsDirty)
 				{
 					lookUpPixels[i] = pixelIndexToTexAtlasAnims[i].ShaderPixelData;
 					pixelIndexToTexAtlasAnims[i].IsDirty = false;
