@@ -74,8 +74,16 @@ namespace AppSceneManagement
 			
 			AsyncOperation async = SceneManager.LoadSceneAsync(nextScene, LoadSceneMode.Additive);
 			yield return async;
-			// The search covers every loaded scene, not only nextScene.
-			AdditiveAppSceneRoot additiveAppSceneRoot = GameObject.FindObjectOfType<AdditiveAppSceneRoot>();
+			// The search covers only the root objects of nextScene.
+			AdditiveAppSceneRoot additiveAppSceneRoot = null;
+			foreach(GameObject rootObject in SceneManager.GetSceneByName(nextScene).GetRootGameObjects())
+			{
+				additiveAppSceneRoot = rootObject.GetComponentInChildren<AdditiveAppSceneRoot>();
+				if(additiveAppSceneRoot != null)
+				{
+					break;
+				}
+			}
 			if(additiveAppSceneRoot == null)
 			{
 				throw new Exception("Additive Scene " + nextScene + " does not contain an AdditiveAppSceneRoot.");
