@@ -122,9 +122,9 @@ namespace CardCollection
 
             if (level >= BASE_COST_LENGTH)
             {
-                // The power is level minus 12, not minus 11, so levels 11 and 12 both cost entry
-                // 11. Level 13 costs twice entry 11.
-                powerups = level - BASE_COST_LENGTH;
+                // The power is level minus 11, so level 12 costs twice entry 11 and level 13
+                // costs four times entry 11.
+                powerups = level - (BASE_COST_LENGTH - 1);
                 level = BASE_COST_LENGTH - 1;
             }
 

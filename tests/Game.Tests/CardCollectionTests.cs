@@ -133,6 +133,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ACardPastTheCostTablesLastLevelShowsTwiceThatLevelsGold()
+		{
+			StartOwning("csg_explorer", "cs_explorer_a", "bc_explorer_explore");
+			Card("bc_explorer_explore").BuffModel.Level_ZeroBased = 12;
+			Game.Click("EquipButton");
+			Game.Wait(2f);
+			Game.Click("cardDetailsButton");
+			Game.Wait(1f);
+
+			Assert.Contains("2.88M", UnityEngine.Object.FindObjectOfType<CardCollection.CardDetails.CardDetailsView>().UpgradeCostText.text);
+		}
+
+		[Fact]
 		public void AnEquippedUpgradedCardIsBackInItsSlotAfterARestart()
 		{
 			StartOwning("csg_explorer", "cs_explorer_a", "bc_explorer_explore", "bc_explorer_explore");
