@@ -75,9 +75,9 @@ namespace CardCollection.CardSelection
             this.buffEffectTypeDropDown.ClearOptions();
             this.buffEffectTypeDropDown.AddOptions(cardFiltersSet.BuffEffectPullDownOptions);
             this.prevBuffEffectType = cardFiltersSet.SelectedBuffEffectType;
-            // Maps the stored effect back to its dropdown index by name; a name missing from the
-            // options gives -1.
-            this.buffEffectTypeDropDown.value = cardFiltersSet.BuffEffectPullDownOptions.IndexOf(prevBuffEffectType.ToString());
+            // Maps the stored effect back to its dropdown index through the effect types list,
+            // which lines up with the options.
+            this.buffEffectTypeDropDown.value = Array.IndexOf(cardFiltersSet.BuffEffectTypes, prevBuffEffectType);
             
             this.prevRarity = cardFiltersSet.SelectedRarityType;
             this.rarityDropDown.value = this.rarityPullDownOptions.IndexOf(this.prevRarity.ToString());
