@@ -35,6 +35,7 @@ namespace CardCollection.CardSelection
         private Dictionary<string, CardListElemView> cardIDToListElemView = new Dictionary<string, CardListElemView>();
         private Rect parentCanvasWorldRect;
         private float lastVisibilityUpdateTime = float.MinValue;
+        private bool visibilityUpdatePending = false;
 
         private Vector3[] fourCornersArray = new Vector3[4];
 
@@ -76,6 +77,15 @@ namespace CardCollection.CardSelection
             scrollRect.onValueChanged.AddListener( onScrollRectPositionChanged );
         }
 
+        private void Update()
+        {
+            // Runs the pass that was held back by the throttle once the interval has elapsed.
+            if ( visibilityUpdatePending && Time.unscaledTime - lastVisibilityUpdateTime >= ELEM_VISIBILITY_UPDATE_FREQ_SEC )
+            {
+                onScrollRectPositionChanged( Vector2.zero );
+            }
+        }
+
         private void OnDestroy()
         {
             foreach ( KeyValuePair<string, CardListElemView> idToListElem in cardIDToListElemView )
@@ -92,8 +102,12 @@ namespace CardCollection.CardSelection
             float currentTime = Time.unscaledTime;
             // Time.unscaledTime keeps the throttle working while timeScale is zero.
             if ( currentTime - lastVisibilityUpdateTime < ELEM_VISIBILITY_UPDATE_FREQ_SEC )
+            {
+                visibilityUpdatePending = true;
                 return;
+            }
             lastVisibilityUpdateTime = currentTime;
+            visibilityUpdatePending = false;
 
             for ( int index = 0; index < AllCards.Count; index++ )
             {
