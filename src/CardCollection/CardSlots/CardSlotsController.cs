@@ -97,14 +97,16 @@ namespace CardCollection.CardSlots
 
         private void onCardEjected(CardSlotListElemView cardSlotListElemView, BuffCardItemModel ejectedCardModel, BuffCardSlotItemModel emptiedSlotModel)
         {
-            // Counted down first so EquipCardToFirstFreeSlot sees the freed slot at once, even
-            // when no view exists for it.
-            this.numOccupiedSlots--;
-
             // ForceEjectCard passes a null view when the slot is not among the views built for the
             // current group.
             if (cardSlotListElemView != null)
             {
+                // Counted down only when the slot belongs to the shown group, since the counters
+                // cover that group alone; a hidden view is left over from a group shown earlier.
+                if (cardSlotListElemView.gameObject.activeSelf)
+                {
+                    this.numOccupiedSlots--;
+                }
                 cardSlotListElemView.Clear();
             }
 
@@ -249,9 +251,8 @@ namespace CardCollection.CardSlots
                     if (buffCardSlotGroupItemModel.TargetsZoneID(condition))
                     {
                         targetSlotGroupItemModel = buffCardSlotGroupItemModel;
-                        // This break leaves the outer loop, whereas the one below only leaves the
-                        // slot loop, so the hero search continues and the last matching group
-                        // wins.
+                        // This break leaves the outer loop; the hero search below also stops at
+                        // the first matching group.
                         break;
                     }
                 }
@@ -266,6 +267,11 @@ namespace CardCollection.CardSlots
                             targetSlotGroupItemModel = buffCardSlotGroupItemModel;
                             break;
                         }
+                    }
+
+                    if (targetSlotGroupItemModel != null)
+                    {
+                        break;
                     }
                 }        
             }
