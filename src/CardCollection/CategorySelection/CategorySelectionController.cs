@@ -199,7 +199,7 @@ namespace CardCollection.CategorySelection
             {
                 defaultQuestSubCategory = subCategoryListElemView;
             }
-            if (this.SubCategoryItemIDSelected != null)
+            if (this.SubCategoryItemIDSelected != null && subCategoryListElemView != null)
             {
                 this.SubCategoryItemIDSelected(subCategoryListElemView.ID);
             }
