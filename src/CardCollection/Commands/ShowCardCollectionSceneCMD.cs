@@ -62,9 +62,9 @@ namespace CardCollection.Commands
             //disable all active cameras other than the card collection's main camera
             for (int i = 0; i < primaryCameras.Length; i++)
             {
-                // Only cameras on active GameObjects are disabled and recorded, so closing the
+                // Only enabled cameras on active GameObjects are disabled and recorded, so closing the
                 // scene re-enables just those.
-                if (primaryCameras[i] != cardCollectionView.MainCamera && primaryCameras[i].gameObject.activeSelf)
+                if (primaryCameras[i] != cardCollectionView.MainCamera && primaryCameras[i].gameObject.activeSelf && primaryCameras[i].enabled)
                 {
                     camerasToDisable.Add(primaryCameras[i]);
                     primaryCameras[i].enabled = false;
