@@ -78,7 +78,7 @@ namespace ChestInventory
             CountText.text = count.ToString();
             // Hidden below numMultiOpen so a multi-open never asks for more chests than the stack
             // holds; with the default 10, a count of 9 hides it.
-            OpenMultipleButton.gameObject.SetActive(count >= numMultiOpen);
+            OpenMultipleButton.gameObject.SetActive(IsActive && count >= numMultiOpen);
         }
 
         private void OnDestroy ()
@@ -107,6 +107,7 @@ namespace ChestInventory
             {
                 dropTween.Kill();
                 dropTween = null;
+                this.CurrentChestView.transform.localPosition = this.dropTweenDestination;
             }
 
             playDropTweenImmediate();
@@ -182,6 +183,7 @@ namespace ChestInventory
 
             this.CurrentChestView.gameObject.SetActive(interactable);
             this.OpenSingleButton.gameObject.SetActive(interactable);
+            this.OpenMultipleButton.gameObject.SetActive(interactable && int.Parse(CountText.text) >= numMultiOpen);
 
             if (interactable)
             {
