@@ -56,6 +56,7 @@ namespace ChestInventory.Commands
         private UnityEngine.UI.Button[] disabledButtons;
         private int numGemsAwarded;
         private ChestView chestView;
+        private bool meltSucceeded;
 
         public MeltChestsStackCMD (ChestItemModel chestItemModel, Dictionary<string, ChestInventoryView> chestIDToInventoryView, ChestInventorySceneView chestInventorySceneView, Action<ChestItemModel> onCompleteHandler)
         {
@@ -109,6 +110,7 @@ namespace ChestInventory.Commands
             vaultService.ChestsMelted -= onMeltedServerResponseReceived;
 
             //set num gems and tween text on end screen
+            this.meltSucceeded = true;
             this.numGemsAwarded = numGems;
             // Gems are credited and the item removed only after the server confirms.
             this.playerInventoryModel.GemsCurrencyAmount += this.numGemsAwarded;
@@ -219,7 +221,8 @@ namespace ChestInventory.Commands
             this.chestInventorySceneView.CloseSceneButton.gameObject.SetActive(true);
             // Runs only on the success path; the failure path also ends here but comes back
             // through returnCameraToStart.
-            this.onCompleteHandler(chestItemModel);
+            if (this.meltSucceeded)
+                this.onCompleteHandler(chestItemModel);
         }
 
         /// <summary>
