@@ -58,6 +58,7 @@ namespace ChestInventory.Commands
 
 		ChestView firstChestView;
 		ChestView[] additionalChestViews;
+		Coroutine spawnAdditionalChestsCoroutine;
 		Vector3 chestOriginalPosition;
 		Quaternion chestOriginalRotation;
 
@@ -124,7 +125,7 @@ namespace ChestInventory.Commands
 
 			if (numToOpen > 1)
 			{
-				coRoutineRunner.StartCoroutine(spawnAdditionalChests());
+				spawnAdditionalChestsCoroutine = coRoutineRunner.StartCoroutine(spawnAdditionalChests());
 			}
 
 			// Subscriptions are added before the unlock request is sent so that no response can be
@@ -206,6 +207,27 @@ namespace ChestInventory.Commands
 
 				playerModel.InventoryModel.RemoveItem(playerOwnedChestItemModel, false);
 				firstChestView.gameObject.SetActive(false);
+
+				if (spawnAdditionalChestsCoroutine != null)
+				{
+					coRoutineRunner.StopCoroutine(spawnAdditionalChestsCoroutine);
+				}
+
+				if (firstChestView.GetComponent<BoxCollider>() != null)
+				{
+					UnityEngine.Object.Destroy(firstChestView.GetComponent<BoxCollider>());
+				}
+
+				if (additionalChestViews != null)
+				{
+					for (int i = 0; i < additionalChestViews.Length; i++)
+					{
+						if (additionalChestViews[i] != null)
+						{
+							UnityEngine.Object.Destroy(additionalChestViews[i].gameObject);
+						}
+					}
+				}
 
 				returnCameraToStart();
 			}
