@@ -67,6 +67,7 @@ namespace DIFramework
 				throw new Exception("There may only be 1 AppContext instance");
 			}
 			this.DependencyContainer = new DependencyContainer();
+			_instance = this;
 			// Applies to the component's root game object, keeping the container across scene
 			// loads.
 			DontDestroyOnLoad(this);
