@@ -85,6 +85,7 @@ public class EditorUtilitiesDispatcherView : MonoBehaviour, ITurnListener
     {
         LevelConfirmButton.onClick.AddListener(OnConfirmLevelChange);
         GoldConfirmButton.onClick.AddListener(OnConfirmGoldChange);
+        TurnsPerSecSlider.onValueChanged.AddListener(onTurnsPerSecChanged);
 
         OpenPanelButton.onClick.AddListener(OpenEditorPanel);
         ClosePanelButton.onClick.AddListener(CloseEditorPanel);
