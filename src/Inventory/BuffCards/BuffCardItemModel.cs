@@ -108,7 +108,11 @@ namespace Inventory.BuffCards
             }
 
             base.CopyMainDataFrom(source);
-            BuffViewAssetsData = castedSource.BuffViewAssetsData.Clone();
+            BuffViewAssetsData = castedSource.BuffViewAssetsData?.Clone();
+            if (BuffModel == null)
+            {
+                return;
+            }
 
             // "clamp" card level to what's currently supported by the card's actual instance quantity
             int numRequiredCardsInclusiveForCurrentLevel = BuffModel.GetNumRequiredCardsForZeroBasedLevel(level_ZeroBased);
