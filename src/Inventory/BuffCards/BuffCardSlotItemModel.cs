@@ -106,7 +106,7 @@ namespace Inventory.BuffCards
                         }
                         else
                         {
-                            Debug.LogWarning("Can't add Card of BuffTargetSubType " + value.BuffModel.BuffTargetSubType.RawVal + " to this slot.");
+                            Debug.LogWarning("Can't add Card of BuffTargetSubType " + (value.BuffModel.BuffTargetSubType != null ? value.BuffModel.BuffTargetSubType.RawVal : "null") + " to this slot.");
                         }
 
                         return;
