@@ -1,4 +1,8 @@
+using System.Globalization;
 using AppSceneManagement;
+using Inventory.BuffCards;
+using Inventory.Chests;
+using Inventory.Guildians;
 using Inventory;
 using PlayFab;
 using Player;
@@ -22,6 +26,27 @@ namespace Game.Tests
 			Assert.NotNull(player.InventoryModel.GetItemByID("zk0"));
 			Assert.NotNull(player.InventoryModel.GetItemByID("g0"));
 			Assert.Equal(AppSceneConstants.WORLD, Object.FindObjectOfType<AppSceneRoot>().gameObject.scene.name);
+		}
+
+		[Fact]
+		public void OnADeviceThatWritesADecimalCommaTheCatalogsNumbersReadAsTheTitleWritesThem()
+		{
+			CultureInfo deviceCulture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Host.Start();
+				Host.Wait(15f);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = deviceCulture;
+			}
+
+			CatalogModel catalog = AppContext.Container.GetRegisteredInstance<CatalogModel>();
+			Assert.Equal(1.5, ((BuffCardItemModel)catalog.GetItemByID("bc_explorer_explore")).BuffModel.BuffLevelStep);
+			Assert.Equal(0.1f, ((GuildianItemModel)catalog.GetItemByID("g0")).HitPointsLevelScale);
+			Assert.Equal(0.01f, ((ChestItemModel)catalog.GetItemByID("chest_1")).GoldPerLevelMultiplier);
 		}
 
 		[Fact]

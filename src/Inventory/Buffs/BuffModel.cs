@@ -195,7 +195,7 @@ namespace Inventory.Buffs
             {
                 // Parsed as float and then stored in a double field, so the value carries float
                 // precision.
-                result.buffAmount = float.Parse(buffModelRaw.BuffAmount);
+                result.buffAmount = float.Parse(buffModelRaw.BuffAmount, System.Globalization.CultureInfo.InvariantCulture);
                 rawValuesAssigned = true;
             }
             else
@@ -217,7 +217,7 @@ namespace Inventory.Buffs
 
             if(!String.IsNullOrEmpty(buffModelRaw.BuffLevelStep))
             {
-                result.BuffLevelStep = double.Parse(buffModelRaw.BuffLevelStep);
+                result.BuffLevelStep = double.Parse(buffModelRaw.BuffLevelStep, System.Globalization.CultureInfo.InvariantCulture);
                 //didn't set rawValuesAssigned = true because even if the player overrides this it doesn't impact the data model
                 //i.e. we treat this like an override parameter
             }
