@@ -14,6 +14,12 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
+	public interface ISerializationCallbackReceiver
+	{
+		void OnBeforeSerialize();
+		void OnAfterDeserialize();
+	}
+
 	public static class JsonUtility
 	{
 		private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
@@ -64,6 +70,7 @@ namespace UnityEngine
 				JsonObjectContract contract = base.CreateObjectContract(objectType);
 				if (typeof(ScriptableObject).IsAssignableFrom(objectType)) contract.DefaultCreator = () => ScriptableObject.CreateInstance(objectType);
 				else if (contract.DefaultCreator == null && !objectType.IsAbstract) contract.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+				if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType)) contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
 				return contract;
 			}
 		}

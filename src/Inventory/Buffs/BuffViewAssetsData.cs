@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Inventory.Buffs
 {
     [Serializable]
-    public class BuffViewAssetsData
+    public class BuffViewAssetsData : ISerializationCallbackReceiver
     {
         public string CardImageName;
         public string ImageEffectTextureName;
@@ -27,8 +27,22 @@ namespace Inventory.Buffs
 
         public BuffViewAssetsData()
         {
-            // JsonUtility assigns fields after this constructor runs, so here ImageEffectSettings
-            // is still null and parsing always returns early.
+            ParseImageEffectSettings();
+        }
+
+        public void OnBeforeSerialize()
+        {
+        }
+
+        public void OnAfterDeserialize()
+        {
+            ParseImageEffectSettings();
+        }
+
+        private void ParseImageEffectSettings()
+        {
+            // JsonUtility assigns fields before OnAfterDeserialize runs; when ImageEffectSettings
+            // is null, parsing returns early.
             string[] imageEffectSettingsArray = ImageEffectSettings == null ? null : ImageEffectSettings.Trim().Split(',');
             // Exactly 10 comma-separated values are expected: a color, scroll X/Y and tile X/Y,
             // repeated for two effects.
@@ -39,16 +53,16 @@ namespace Inventory.Buffs
 
             //get color
             ImageEffect1ColorRGBA = hexIntToColor32(imageEffectSettingsArray[0]);
-            ImageEffect1ScrollX = float.Parse(imageEffectSettingsArray[1]);
-            ImageEffect1ScrollY = float.Parse(imageEffectSettingsArray[2]);
-            ImageEffect1TileX = float.Parse(imageEffectSettingsArray[3]);
-            ImageEffect1TileY = float.Parse(imageEffectSettingsArray[4]);
+            ImageEffect1ScrollX = float.Parse(imageEffectSettingsArray[1], CultureInfo.InvariantCulture);
+            ImageEffect1ScrollY = float.Parse(imageEffectSettingsArray[2], CultureInfo.InvariantCulture);
+            ImageEffect1TileX = float.Parse(imageEffectSettingsArray[3], CultureInfo.InvariantCulture);
+            ImageEffect1TileY = float.Parse(imageEffectSettingsArray[4], CultureInfo.InvariantCulture);
 
             ImageEffect2ColorRGBA = hexIntToColor32(imageEffectSettingsArray[5]);
-            ImageEffect2ScrollX = float.Parse(imageEffectSettingsArray[6]);
-            ImageEffect2ScrollY = float.Parse(imageEffectSettingsArray[7]);
-            ImageEffect2TileX = float.Parse(imageEffectSettingsArray[8]);
-            ImageEffect2TileY = float.Parse(imageEffectSettingsArray[9]);
+            ImageEffect2ScrollX = float.Parse(imageEffectSettingsArray[6], CultureInfo.InvariantCulture);
+            ImageEffect2ScrollY = float.Parse(imageEffectSettingsArray[7], CultureInfo.InvariantCulture);
+            ImageEffect2TileX = float.Parse(imageEffectSettingsArray[8], CultureInfo.InvariantCulture);
+            ImageEffect2TileY = float.Parse(imageEffectSettingsArray[9], CultureInfo.InvariantCulture);
         }
 
         /// <summary>
