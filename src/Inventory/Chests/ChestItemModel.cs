@@ -32,16 +32,16 @@ namespace Inventory.Chests
             {
                 ChestItemModelRaw chestItemModelRaw = JsonUtility.FromJson<ChestItemModelRaw>(customData);
 
-                if (chestItemModelRaw.GoldPerLevelMultiplier != null) { GoldPerLevelMultiplier = float.Parse(chestItemModelRaw.GoldPerLevelMultiplier); }
-                if (chestItemModelRaw.XPPerLevelMultiplier != null) { XPPerLevelMultiplier = float.Parse(chestItemModelRaw.XPPerLevelMultiplier); }
+                if (chestItemModelRaw.GoldPerLevelMultiplier != null) { GoldPerLevelMultiplier = float.Parse(chestItemModelRaw.GoldPerLevelMultiplier, System.Globalization.CultureInfo.InvariantCulture); }
+                if (chestItemModelRaw.XPPerLevelMultiplier != null) { XPPerLevelMultiplier = float.Parse(chestItemModelRaw.XPPerLevelMultiplier, System.Globalization.CultureInfo.InvariantCulture); }
                 // Any integer above zero means a boss chest.
                 if (chestItemModelRaw.IsBossChest != null) { IsBossChest = int.Parse(chestItemModelRaw.IsBossChest) > 0; }
             }
         }
 
         /// <summary>
-        /// Throws unless source is a ChestItemModel. IsBossChest is not copied, so clones and
-        /// catalog updates leave it as it was.
+        /// Throws unless source is a ChestItemModel. IsBossChest is copied along with the
+        /// multipliers.
         /// </summary>
         public override void CopyMainDataFrom(ItemModel source)
         {
@@ -55,6 +55,7 @@ namespace Inventory.Chests
 
             GoldPerLevelMultiplier = sourceChestItemModel.GoldPerLevelMultiplier;
             XPPerLevelMultiplier = sourceChestItemModel.XPPerLevelMultiplier;
+            IsBossChest = sourceChestItemModel.IsBossChest;
         }
 
         public override ItemModel Clone()
