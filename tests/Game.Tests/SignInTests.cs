@@ -1,10 +1,13 @@
 using System.Globalization;
+using System.IO;
 using AppSceneManagement;
 using Inventory.BuffCards;
 using Inventory.Chests;
 using Inventory.Guildians;
 using Inventory;
+using Host;
 using PlayFab;
+using PlayFab.ClientModels;
 using Player;
 using UI.Error;
 using UnityEngine;
@@ -47,6 +50,32 @@ namespace Game.Tests
 			Assert.Equal(1.5, ((BuffCardItemModel)catalog.GetItemByID("bc_explorer_explore")).BuffModel.BuffLevelStep);
 			Assert.Equal(0.1f, ((GuildianItemModel)catalog.GetItemByID("g0")).HitPointsLevelScale);
 			Assert.Equal(0.01f, ((ChestItemModel)catalog.GetItemByID("chest_1")).GoldPerLevelMultiplier);
+		}
+
+		[Fact]
+		public void AnOwnedLegacyGuildianWithNoConversionForItsTypeStillLetsThePlayerIn()
+		{
+			Host.Start();
+			Host.Wait(15f);
+			Server.Grant(AddLegacyGuildian(), Players.All[0], "g_old");
+			Players.Save();
+
+			Engine.Reset();
+			AddLegacyGuildian();
+			GameHost secondStart = new GameHost(TextWriter.Null);
+			secondStart.Start();
+			secondStart.Wait(15f);
+
+			Assert.Equal(AppSceneConstants.WORLD, Object.FindObjectOfType<AppSceneRoot>().gameObject.scene.name);
+		}
+
+		/// <summary>Adds to the title a guildian that the catalog marks as a legacy form of g0.</summary>
+		private static Title AddLegacyGuildian()
+		{
+			Title title = Title.Get(PlayFabSettings.TitleId = "DEV_TITLE_ID");
+			CatalogItem g0 = title.Item("g0");
+			title.Catalog.Add(new CatalogItem { ItemId = "g_old", ItemClass = g0.ItemClass, DisplayName = g0.DisplayName, CatalogVersion = title.CatalogVersion, CustomData = g0.CustomData.TrimEnd('}') + ",\"IsLegacy\":\"1\",\"NonLegacyID\":\"g0\"}" });
+			return title;
 		}
 
 		[Fact]

@@ -41,14 +41,16 @@ namespace Inventory.Conversion
             // its Type.
             if(!itemTypeToConversionStrategy.TryGetValue(catalogItemToLegacyListPair.CatalogItemModel.GetType(), out currentStrategy))
             {
-                // This early return, like the type check below, never calls the completion
-                // handler.
+                // This early return, like the type check below, calls the completion
+                // handler before leaving.
+                onConversionCompleteHandler?.Invoke();
                 return;
             }
 
             if(!validateTypes(catalogItemToLegacyListPair))
             {
                 Debug.LogError("Destination and source ItemModels must be of same type!");
+                onConversionCompleteHandler?.Invoke();
                 return;
             }
 
