@@ -3,6 +3,7 @@ using Inventory.Cards.Guildians.Abilities;
 using Player;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 namespace Inventory.Guildians
 {
@@ -75,34 +76,34 @@ namespace Inventory.Guildians
 			if (customData != null) {
 				GuildianItemModelRaw guildianItemRaw = JsonUtility.FromJson<GuildianItemModelRaw>(customData);
 				// The raw fields are strings, so every number goes through an explicit parse,
-				// which depends on the current culture's number format.
-				this.GuildianType = (GuildianType)Int32.Parse(guildianItemRaw.GuildianType);
-				this.HitPoints = Double.Parse(guildianItemRaw.HitPoints);
-				this.HitPointsLevelScale = float.Parse(guildianItemRaw.HitPointsLevelScale);
-				this.Attack = Double.Parse(guildianItemRaw.Attack);
-				this.AttackLevelScale = float.Parse(guildianItemRaw.AttackLevelScale);
-				this.Defense = Double.Parse(guildianItemRaw.Defense);
-				this.DefenseLevelScale = float.Parse(guildianItemRaw.DefenseLevelScale);
-				this.Exploration = Double.Parse(guildianItemRaw.Exploration);
-				this.ExplorationLevelScale = float.Parse(guildianItemRaw.ExplorationLevelScale);
+				// which uses the invariant culture's number format.
+				this.GuildianType = (GuildianType)Int32.Parse(guildianItemRaw.GuildianType, CultureInfo.InvariantCulture);
+				this.HitPoints = Double.Parse(guildianItemRaw.HitPoints, CultureInfo.InvariantCulture);
+				this.HitPointsLevelScale = float.Parse(guildianItemRaw.HitPointsLevelScale, CultureInfo.InvariantCulture);
+				this.Attack = Double.Parse(guildianItemRaw.Attack, CultureInfo.InvariantCulture);
+				this.AttackLevelScale = float.Parse(guildianItemRaw.AttackLevelScale, CultureInfo.InvariantCulture);
+				this.Defense = Double.Parse(guildianItemRaw.Defense, CultureInfo.InvariantCulture);
+				this.DefenseLevelScale = float.Parse(guildianItemRaw.DefenseLevelScale, CultureInfo.InvariantCulture);
+				this.Exploration = Double.Parse(guildianItemRaw.Exploration, CultureInfo.InvariantCulture);
+				this.ExplorationLevelScale = float.Parse(guildianItemRaw.ExplorationLevelScale, CultureInfo.InvariantCulture);
 
 				//parse the three arrays
 				string[] abilityamountsSplit = guildianItemRaw.AbilityAmounts.Trim().Split(',');
 				double[] amounts = new double[abilityamountsSplit.Length];
 				for (int j = 0; j < amounts.Length; j++) {
-					amounts[j] = Double.Parse(abilityamountsSplit[j]);
+					amounts[j] = Double.Parse(abilityamountsSplit[j], CultureInfo.InvariantCulture);
 				}
 				
 				string[] abilityAmountScalesSplit = guildianItemRaw.AbilityAmountLevelScales.Trim().Split(',');
 				float[] amountScales = new float[abilityAmountScalesSplit.Length];
 				for (int j = 0; j < amountScales.Length; j++) {
-					amountScales[j] = float.Parse(abilityAmountScalesSplit[j]);
+					amountScales[j] = float.Parse(abilityAmountScalesSplit[j], CultureInfo.InvariantCulture);
 				}
 				
 				string[] guildianAbilitiesSplit = guildianItemRaw.GuildianAbilities.Trim().Split(',');
 				GuildianAbilityType[] guildianAbilitytypes = new GuildianAbilityType[guildianAbilitiesSplit.Length];
 				for (int j = 0; j < guildianAbilitytypes.Length; j++) {
-					guildianAbilitytypes[j] = (GuildianAbilityType)Int32.Parse(guildianAbilitiesSplit[j]);
+					guildianAbilitytypes[j] = (GuildianAbilityType)Int32.Parse(guildianAbilitiesSplit[j], CultureInfo.InvariantCulture);
 				}
 				
 				// The three comma lists are read by index as parallel columns, so a length
