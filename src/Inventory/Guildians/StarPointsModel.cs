@@ -272,11 +272,13 @@ namespace Inventory.Guildians {
 		}
 
 		/// <summary>
-		/// Compares field values without null checks, so a null operand throws, and Equals depends
+		/// Compares field values; a null operand equals only another null, and Equals depends
 		/// on this.
 		/// </summary>
 		public static bool operator == (StarPointsModel x, StarPointsModel y)
 		{
+			if (object.ReferenceEquals(x, y)) return true;
+			if (object.ReferenceEquals(x, null) || object.ReferenceEquals(y, null)) return false;
 			return x.numHPPointsSpent == y.numHPPointsSpent &&
 				x.numHPUpgrades == y.numHPUpgrades &&
 				x.numAttackPointsSpent == y.numAttackPointsSpent &&
