@@ -6,7 +6,7 @@ namespace Localization
 	public class TMProLocalizedText : LocalizedTextBase
 	{
 		private TextMeshProUGUI tmproUGUI;
-		private TextMesh tmproTextMesh;
+		private TextMeshPro tmproTextMesh;
 
 		/// <summary>
 		/// Runs on the first text update, not in Awake, so a missing text component throws only
@@ -22,7 +22,7 @@ namespace Localization
 			tmproUGUI = GetComponent<TextMeshProUGUI>();
 			if (tmproUGUI == null)
 			{
-				tmproTextMesh = GetComponent<TextMesh>();
+				tmproTextMesh = GetComponent<TextMeshPro>();
 				if (tmproTextMesh == null)
 				{
 					throw new System.Exception("TMProLocalizedText requires either a TextMeshProUGUI or TextMesh Component.");
