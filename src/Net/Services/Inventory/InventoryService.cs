@@ -117,7 +117,7 @@ namespace Net.Services.Inventory
 
                 // Bundles skip the rarity and first-time-reward metadata and keep None, null and
                 // false.
-                if(itemMetadataType != ItemType.Bundle)
+                if(itemMetadataType != ItemType.Bundle && itemMetadata != null)
                 {
                     // Rarity is stored as the enum's numeric value in string form.
                     rarityType = (Rarity.RarityType)int.Parse(itemMetadata.RarityType);
