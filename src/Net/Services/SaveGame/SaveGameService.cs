@@ -47,6 +47,7 @@ namespace Net.Services.SaveGame
         }
         private void onUserDataUpdateFailed(PlayFab.PlayFabError playfabError)
         {
+            Debug.LogError("Save game failed: " + playfabError.ErrorMessage);
         }
 
 
@@ -81,6 +82,7 @@ namespace Net.Services.SaveGame
         }
         private void onUserDataFailed(PlayFab.PlayFabError error)
         {
+            Debug.LogError("Load saved game failed: " + error.ErrorMessage);
         }
 
         public void SaveGameToBackup(SaveGameData saveGameData)
