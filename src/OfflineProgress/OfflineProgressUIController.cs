@@ -67,8 +67,7 @@ namespace OfflineProgress
             updateDispatcher = AppContext.Container.GetRegisteredInstance<UpdateDispatcher>();
             playerModel = AppContext.Container.GetRegisteredInstance<PlayerModel>();
             worldModel = AppContext.Container.GetRegisteredInstance<WorldModel>();
-            // This stays true until complete(); on the negative-timestamp path it is never cleared
-            // here.
+            // This stays true until complete().
             worldModel.IsApplyingOfflineProgress = true;
 
             startingLevel = playerModel.PlayerLevelModel.Level;
@@ -109,13 +108,12 @@ namespace OfflineProgress
 
             int exactSecondsAway = epoch - playerModel.LastSaveGameData.Timestamp;
 
-            // A save from the future means there is nothing to simulate. The completion callback
-            // runs at once, but the rest of the constructor still subscribes OnUpdate.
+            // A save from the future means there is nothing to simulate; it is treated as zero
+            // seconds away.
             if (exactSecondsAway < 0)
             {
                 Debug.LogWarning("Invalid SaveGameData Timestamp. Ignoring offline progress.");
-                onCompleteHandler();
-                return;
+                exactSecondsAway = 0;
             }
 
             numberOfTurnsToProcess = exactSecondsAway <= MAX_OFFLINE_TURNS_TO_PROCESS ? exactSecondsAway : MAX_OFFLINE_TURNS_TO_PROCESS;
@@ -138,6 +136,11 @@ namespace OfflineProgress
 
             // The full time away is shown, even when it is beyond the seven-day cap.
             SetStartingViewInformation(exactSecondsAway);
+
+            if (numberOfTurnsToProcess == 0)
+            {
+                complete();
+            }
         }
 
         public void SetStartingViewInformation(int secondsAway)

@@ -81,6 +81,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStartWithASaveAheadOfTheServersClockShowsNoProgressAndTheCloseButton()
+		{
+			StartInZone0();
+			SaveGameData save = SaveGameData.FromModels(AppContext.Container.GetRegisteredInstance<WorldController>(), Player, DateTime.UtcNow.AddHours(1));
+			AppContext.Container.GetRegisteredInstance<SaveGameService>().SaveGame(save);
+			Host.Wait(1f);
+
+			Engine.Reset();
+			GameHost secondStart = new GameHost(TextWriter.Null);
+			secondStart.Start();
+			secondStart.Wait(20f);
+
+			Assert.False(AppContext.Container.GetRegisteredInstance<WorldModel>().IsApplyingOfflineProgress);
+			Assert.True(UnityEngine.Object.FindObjectOfType<OfflineProgressUIView>().CloseViewButton.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void OfflineProgressRunsOnlyAfterMoreThan180SecondsAway()
 		{
 			StartInZone0();
