@@ -82,7 +82,7 @@ namespace Platforms
                 logger.Debug("Google Play PlayFab authentication successful.");
                 // Links the device ID to this PlayFab player with force set, so a later fallback
                 // login reaches the same player. onResult waits for the link to succeed.
-                account.GetExtension<AndroidDeviceIdPlatformAccount>().LinkAccount(true, () => onResult(result), null);
+                account.GetExtension<AndroidDeviceIdPlatformAccount>().LinkAccount(true, () => onResult(result), onError);
             };
 
             GetServerAuthCode(authCode =>
