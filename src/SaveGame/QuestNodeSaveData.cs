@@ -34,7 +34,7 @@ namespace SaveGame
 		{
 			int unlockedState = Unlocked ? 1 << 7 : 0;
 
-			if (IsQuestEmpty)
+			if (IsQuestEmpty || ((AvailableQuestsIndex + 1) & 7) == 0)
 			{
 				return new byte[] { (byte)unlockedState };
 			}
