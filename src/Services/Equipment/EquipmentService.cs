@@ -42,6 +42,11 @@ namespace Services.Equipment
 
         private void onCardEquippedToSlot(ExecuteCloudScriptResult result)
         {
+            if (result.Error != null)
+            {
+                onCardEquipToSlotFailed(null);
+                return;
+            }
             if (CardEquippedToSlot != null)
             {
                 CardEquippedToSlot();
@@ -78,6 +83,11 @@ namespace Services.Equipment
 
         private void onCardRemovedFromSlot(ExecuteCloudScriptResult obj)
         {
+            if (obj.Error != null)
+            {
+                onCardRemoveFailed(null);
+                return;
+            }
             if (CardRemovedFromSlot != null)
             {
                 CardRemovedFromSlot();
