@@ -59,6 +59,7 @@ namespace Sounds
                 MasterAudio.MuteBus("Forge");
                 MasterAudio.MuteBus("GuildianRuins");
                 MasterAudio.MuteBus("Zone");
+                MasterAudio.MuteBus("WorldMap");
                 MasterAudio.MuteBus("Static");
             }
             else
@@ -85,6 +86,9 @@ namespace Sounds
                     case SoundGroup.Zone:
                         MasterAudio.UnmuteBus("Zone", true);
                         break;
+                    case SoundGroup.WorldMap:
+                        MasterAudio.UnmuteBus("WorldMap", true);
+                        break;
                 }
                 MasterAudio.UnmuteBus("Static", true);
             }
@@ -108,7 +112,10 @@ namespace Sounds
             }
             else
             {
-                MasterAudio.FadePlaylistToVolume(1, 0.01f);
+                if (musicTrackStack.Count > 0)
+                {
+                    MasterAudio.FadePlaylistToVolume(1, 0.01f);
+                }
                 // Unmuting restarts whatever track is on top of the stack, and does nothing when
                 // the stack is empty.
                 PlayMusicTrack();
@@ -126,6 +133,7 @@ namespace Sounds
             {
                 case SoundGroup.City:
                     MasterAudio.UnmuteBus("City", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("Vault");
                     MasterAudio.MuteBus("CardCastle");
                     MasterAudio.MuteBus("Zone");
@@ -134,6 +142,7 @@ namespace Sounds
                     break;
                 case SoundGroup.Vault:
                     MasterAudio.UnmuteBus("Vault", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("CardCastle");
                     MasterAudio.MuteBus("Zone");
                     MasterAudio.MuteBus("City");
@@ -142,6 +151,7 @@ namespace Sounds
                     break;
                 case SoundGroup.Forge:
                     MasterAudio.UnmuteBus("Forge", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("Vault");
                     MasterAudio.MuteBus("CardCastle");
                     MasterAudio.MuteBus("Zone");
@@ -149,8 +159,7 @@ namespace Sounds
                     MasterAudio.MuteBus("WorldMap");
                     break;
                 case SoundGroup.GuildianRuins:
-                    // Unlike the other cases, the GuildianRuins bus is unmuted here and nobody
-                    // else mutes it.
+                    // The GuildianRuins bus is unmuted here and muted by every other group.
                     MasterAudio.UnmuteBus("GuildianRuins", true);
                     MasterAudio.MuteBus("Forge");
                     MasterAudio.MuteBus("Vault");
@@ -161,6 +170,7 @@ namespace Sounds
                     break;
                 case SoundGroup.CardCastle:
                     MasterAudio.UnmuteBus("CardCastle", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("Vault");
                     MasterAudio.MuteBus("Zone");
                     MasterAudio.MuteBus("City");
@@ -169,6 +179,7 @@ namespace Sounds
                     break;
                 case SoundGroup.Zone:
                     MasterAudio.UnmuteBus("Zone", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("Vault");
                     MasterAudio.MuteBus("CardCastle");
                     MasterAudio.MuteBus("City");
@@ -177,12 +188,17 @@ namespace Sounds
                     break;
                 case SoundGroup.WorldMap:
                     MasterAudio.UnmuteBus("WorldMap", true);
+                    MasterAudio.MuteBus("GuildianRuins");
                     MasterAudio.MuteBus("Vault");
                     MasterAudio.MuteBus("Zone");
                     MasterAudio.MuteBus("City");
                     MasterAudio.MuteBus("CardCastle");
                     MasterAudio.MuteBus("Forge");
                     break;
+            }
+            if (SoundEffectsMuted)
+            {
+                DeactivateSoundGroup(soundGroup);
             }
             activeSoundGroup = soundGroup;
         }
