@@ -139,9 +139,15 @@ namespace Theatre.Commands
                     }
                 }
 
+                if (validGuildianCombos.Count == 0 || validZoneCombos.Count == 0)
+                {
+                    Debug.LogWarning("No valid reward candidates for the player.");
+                    return new ItemModel[0];
+                }
+
                 ItemModel[] chosenComboItems = new ItemModel[NUM_REWARD_ITEMS];
-                // Random.Range with integers excludes the upper bound, so every index is valid,
-                // but an empty list makes this throw.
+                // Random.Range with integers excludes the upper bound, so every index is valid;
+                // empty lists are handled above.
                 chosenComboItems[0] = validGuildianCombos[UnityEngine.Random.Range(0, validGuildianCombos.Count)];
                 chosenComboItems[1] = validZoneCombos[UnityEngine.Random.Range(0, validZoneCombos.Count)];
 
