@@ -24,6 +24,7 @@ namespace Theatre
 		{
 			this.timespan = timespan;
 			updateTimeElapsedSec = 0.0f;
+			countDownTimeElapsedSec = 0.0f;
 			
 			nextShowingLocalizedText.gameObject.SetActive(true);
 			// Blanks the placeholder so no stale value shows before the first one-second tick.
