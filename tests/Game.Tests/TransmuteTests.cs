@@ -33,6 +33,19 @@ namespace Game.Tests
 			Assert.Equal(4, OnServer("bc_explorer_explore").RemainingUses);
 		}
 
+		[Fact]
+		public void AForgeTheServerRefusesKeepsTheCardsAndTheGold()
+		{
+			StartOwning("bc_explorer_explore", "bc_explorer_explore", "bc_explorer_explore", "bc_explorer_explore", "bc_explorer_explore");
+			PlayFab.Title.Get("DEV_TITLE_ID").Catalog.RemoveAll(item => item.ItemId == "bc_boss_attack");
+			Forge();
+
+			Assert.Equal(5, Card("bc_explorer_explore").StackedCount);
+			Assert.Null(Card("bc_boss_attack"));
+			Assert.Equal(GOLD, Player.InventoryModel.GoldCurrencyAmount);
+			Assert.Equal(5, OnServer("bc_explorer_explore").RemainingUses);
+		}
+
 		/// <summary>Puts the first four free cards of the ingredient list in the forge and forges them.</summary>
 		private void Forge()
 		{

@@ -168,10 +168,6 @@ namespace Transmute.Commands
             forgeService.GrantForgedItemFailed -= onTransmuteFailed;
             if (!invalidRecipe)
             {
-                for (int i = 0; i < ingredientListElemViews.Length; i++)
-                {
-                    ingredientListElemViews[i].ItemModel.StackedCount--;
-                }
                 transmuteSceneView.ForgeView.EjectAll(false);
                 transmuteSceneView.ServerErrorView.SetActive(true);
             }
