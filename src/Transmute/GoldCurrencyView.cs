@@ -14,6 +14,7 @@ namespace Transmute
 		private const float UPDATE_TIME_SEC = 0.3f;
 
 		private float nextUpdateTime;
+		private bool updatePending;
 		private InventoryModel playerInventoryModel;
 		private TextMeshProUGUI goldText;
 
@@ -37,15 +38,25 @@ namespace Transmute
 			playerInventoryModel.GoldCurrencyAmountUpdated -= onGoldUpdated;
 		}
 
+		private void Update()
+		{
+			if (updatePending && Time.unscaledTime >= nextUpdateTime)
+			{
+				onGoldUpdated(playerInventoryModel.GoldCurrencyAmount);
+			}
+		}
+
 		private void onGoldUpdated(double goldCurrency)
 		{
 			// At most one redraw per 0.3 s of unscaled time. A change that lands inside that
-			// window is not shown until a later event.
+			// window is shown once the window has passed.
 			if (Time.unscaledTime < nextUpdateTime)
 			{
+				updatePending = true;
 				return;
 			}
 
+			updatePending = false;
 			nextUpdateTime = Time.unscaledTime + UPDATE_TIME_SEC;
 
 			// Reads the model's current amount rather than the event argument.
