@@ -44,8 +44,9 @@ namespace Tutorial {
             // means any.
             if (String.IsNullOrEmpty(uniqueNameOnly) || gameObject.name == uniqueNameOnly) {
                 buttonTutorialDispatcher = AppContext.Container.GetRegisteredInstance<ButtonTutorialDispatcher>();
-                // The listener is added on every OnEnable and never removed, so re-enabling the
-                // button stacks more dispatches per click.
+                // The listener is added on every OnEnable after removing any earlier one, so
+                // re-enabling the button keeps one dispatch per click.
+                GetComponent<Button>().onClick.RemoveListener(OnButtonClicked);
                 GetComponent<Button>().onClick.AddListener(OnButtonClicked);
             }
         }
