@@ -14,7 +14,7 @@ namespace Tutorial
     {
       World.WorldModel model = DIFramework.AppContext.Container.GetRegisteredInstance<World.WorldModel>();
       // Level listeners follow ZoneModelAdded and completion listeners follow ZoneActivated.
-      // Unlock listeners are attached only for zones already active here.
+      // Unlock listeners also follow ZoneActivated.
       model.ZoneModelAdded += ListenToQuestLevelChanged;
       for (int i = 0; i < model.ActiveZoneModels.Count; i++)
       {
@@ -23,6 +23,7 @@ namespace Tutorial
 
       World.WorldController controller = DIFramework.AppContext.Container.GetRegisteredInstance<World.WorldController>();
       controller.ZoneActivated += ListenToQuestCompleted;
+      controller.ZoneActivated += ListenToQuestUnlocking;
       for (int i = 0; i < controller.ActiveZoneControllers.Count; i++)
       {
         ListenToQuestCompleted(controller.ActiveZoneControllers[i]);
