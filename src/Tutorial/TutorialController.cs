@@ -129,16 +129,22 @@ namespace Tutorial
         SetupTutorialPrereqViewsSCMD.Execute(tutorialActionModel, currentStepIndicatorViews);
 
         //Increment number of tutorial steps successfully completed
+        if (!playerModel.TutorialProgressData.IsStepComplete(tutorialActionModel.TutorialStep))
+        {
+          numCompletedSteps++;
+        }
         playerModel.TutorialProgressData.CompleteStep(tutorialActionModel.TutorialStep);
-        numCompletedSteps++;
 
         //Player can do the next step while this one is in progress
         if (tutorialActionModel.alsoCompletesStep)
         {
           // alsoCompletesStep takes precedence, so only one of the two extra completions applies
           // per step.
+          if (!playerModel.TutorialProgressData.IsStepComplete(tutorialActionModel.CompleteUntilTutorialStep))
+          {
+            numCompletedSteps++;
+          }
           playerModel.TutorialProgressData.CompleteStep(tutorialActionModel.CompleteUntilTutorialStep);
-          numCompletedSteps++;
         }
         else if (tutorialActionModel.SkipsTutorialStep)
         {
