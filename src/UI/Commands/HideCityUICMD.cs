@@ -62,6 +62,8 @@ namespace UI.Commands
                 // instead.
                 if(gamePaused)
                 {
+                    cityUIController.CurrentZoneCamera.enabled = true;
+                    cityUIController.CurrentZoneCamera = null;
                     NoAnimationCloseCity();
                     hudUIController.SetFullHudUI();
                     Resources.UnloadUnusedAssets();
