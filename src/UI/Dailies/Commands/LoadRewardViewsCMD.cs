@@ -73,11 +73,13 @@ namespace UI.Dailies.Commands
 					// A skipped entry must still be subtracted, or the list would wait forever for
 					// a view that is never spawned.
 					numItemsToSpawn--;
+					checkAllItemsSpawned();
 				}
 				else if (bundleContainsSingleItem(bundleItemModel, out uniqueItemID, out isCurrency, out count) == false)
 				{
 					Debug.LogError("Reward bundle must contain exactly 1 item or currency type: ID = " + bundleItemModel.ID);
 					numItemsToSpawn--;
+					checkAllItemsSpawned();
 				}
 				else
 				{
@@ -108,6 +110,9 @@ namespace UI.Dailies.Commands
 					buildMeshViewForBundleItem(uniqueItemID, isCurrency, rewardListElemView);
 				}
 			}
+
+			if (dailyRewardCalendarModel.RewardBundleIDs.Length == 0)
+				checkAllItemsSpawned();
 		}
 
 		private void buildMeshViewForBundleItem(string itemID, bool isCurrency, RewardListElemView rewardListElemView)
@@ -221,7 +226,7 @@ namespace UI.Dailies.Commands
 		}
 
 		/// <summary>
-		/// Runs after the last view spawns, or at the end of Execute only when no view will spawn.
+		/// Runs after each view spawns or entry is skipped, or at the end of Execute when the calendar is empty.
 		/// </summary>
 		private void checkAllItemsSpawned()
 		{
