@@ -18,8 +18,8 @@ public class StarPointsButtonView : MonoBehaviour {
 	void Awake()
 	{
 		GetComponent<Button>().onClick.AddListener(onButtonClicked);
-		// Expects PlayerModel to be registered before this Awake runs. The handler is never
-		// removed, so the inventory keeps a reference to this component.
+		// Expects PlayerModel to be registered before this Awake runs. The handler is
+		// removed in OnDestroy, so the inventory does not keep a reference to this component.
 		playerInventoryModel = DIFramework.AppContext.Container.GetRegisteredInstance<PlayerModel>().InventoryModel;
 		playerInventoryModel.TotalStarPointsCurrencyUpdated += onTotalStarPointsCurrencyUpdated;
 		newStarsGlowParticles.gameObject.SetActive(false);
@@ -36,6 +36,12 @@ public class StarPointsButtonView : MonoBehaviour {
 	void onButtonClicked()
 	{
 		newStarsGlowParticles.gameObject.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		if (playerInventoryModel != null)
+			playerInventoryModel.TotalStarPointsCurrencyUpdated -= onTotalStarPointsCurrencyUpdated;
 	}
 }
 }
