@@ -12,6 +12,11 @@ namespace DG.Tweening
 {
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component target, bool complete = false)
+		{
+			return TweenRunner.Kill(target, complete);
+		}
+
 		public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
 		{
 			return new TweenerCore<Vector3, Vector3, VectorOptions>(target, duration, () =>

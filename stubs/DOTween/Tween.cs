@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): tweens, sequences, their settings (delay, loops, ease,
-// OnComplete) and control (Kill, Complete, IsActive). Tweens run on simulated time: the engine's
+// OnComplete) and control (Kill, DOKill, Complete, IsActive). Tweens run on simulated time: the engine's
 // frame loop steps them once a frame by Time.deltaTime, and a reset forgets them. Easing is linear
 // for every Ease value. A tween whose target has been destroyed stops without completing.
 using System;
@@ -144,7 +144,7 @@ namespace DG.Tweening
 	/// <summary>A tween of one value of one target, driven through the function its setup returns (0..1).</summary>
 	public class Tweener : Tween
 	{
-		private readonly UnityEngine.Object target;
+		internal readonly UnityEngine.Object target;
 		private readonly Func<Action<float>> setup;
 		private Action<float> apply;
 
@@ -240,6 +240,21 @@ namespace DG.Tweening
 		internal static void Add(Tween t) { tweens.Add(t); }
 
 		internal static void Remove(Tween t) { tweens.Remove(t); }
+
+		/// <summary>Kills the running tweens of one target; returns how many.</summary>
+		internal static int Kill(UnityEngine.Object target, bool complete)
+		{
+			int killed = 0;
+			foreach (Tween t in tweens.ToArray())
+			{
+				if (t.active && t is Tweener tweener && tweener.target == target)
+				{
+					t.Kill(complete);
+					killed++;
+				}
+			}
+			return killed;
+		}
 
 		private static void Step()
 		{

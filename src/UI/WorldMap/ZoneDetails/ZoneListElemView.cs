@@ -23,6 +23,7 @@ namespace UI.WorldMap.ZoneDetails
 		[SerializeField] private Image lockImage;
 
 		private float highlightAlpha;
+		private bool isHighlighted;
 		private ParticleSystem[] prestigeParticles;
 
 		private bool locked;
@@ -65,8 +66,10 @@ namespace UI.WorldMap.ZoneDetails
 		{
 			// Asking for the state the element is already in does nothing, so a repeat call starts
 			// no new fade.
-			if (highlighted == highlightImage.gameObject.activeSelf)
+			if (highlighted == isHighlighted)
 				return;
+			isHighlighted = highlighted;
+			highlightImage.DOKill();
 
 			float toAlpha = highlighted ? highlightAlpha : 0f;
 
