@@ -102,10 +102,12 @@ namespace Utils
 		public static string GetCurrencyFromCents(uint cents)
 		{
 			var dollars = (float)cents * 0.01f;
-			// Uses the current culture. Substring drops the first character, which is the symbol
-			// in cultures that put it first. 12345 cents gives "123.45" from "$123.45".
-			var toStringed = dollars.ToString("C");
-			return toStringed.Substring(1);
+			// Uses the current culture with an empty currency symbol, so only the amount remains.
+			// 12345 cents gives "123.45" from "$123.45".
+			var format = (System.Globalization.NumberFormatInfo)System.Globalization.NumberFormatInfo.CurrentInfo.Clone();
+			format.CurrencySymbol = "";
+			var toStringed = dollars.ToString("C", format);
+			return toStringed.Trim();
 		}
 	}
 }
