@@ -68,11 +68,17 @@ namespace World.Commands
 
             rawData = string.Join(",", allCityData);
             
+            ZoneKeyItemModel zoneKeyItemModel = getZoneKeyWithGildingData(zoneModel.GetZoneIndexFromID());
+            if (zoneKeyItemModel == null)
+            {
+                return;
+            }
+
              //Update inventory
             playerInventoryModel.GemsCurrencyAmount -= cost;
 
             // The gem deduction happens locally before the service call.
-            gildingService.UpdateGildingData(getZoneKeyWithGildingData(zoneModel.GetZoneIndexFromID()).InstanceID, rawData, cost);
+            gildingService.UpdateGildingData(zoneKeyItemModel.InstanceID, rawData, cost);
         }
 
         #endregion
