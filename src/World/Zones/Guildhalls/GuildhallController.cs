@@ -39,8 +39,8 @@ namespace World.Zones.Guildhalls {
 				} else if (value != null && guildhallZoneView == null) {
 					for (int i = 0; i < spawnedGuildianZoneModels.Length; i++) {
 						if (spawnedGuildianZoneModels[i] != null) {
-							// On reattach, every slot gets a view of the currently equipped type.
-							GuildianZoneView guilidanZoneView = viewPoolCollection.GetPoolByType(currentGuildianItemModel.GuildianType).Get();
+							// On reattach, every slot gets a view of its own guildian's type.
+							GuildianZoneView guilidanZoneView = viewPoolCollection.GetPoolByType(spawnedGuildianZoneModels[i].GuildianItemModel.GuildianType).Get();
 							spawnedGuildianZoneViews[i] = guilidanZoneView;
 							spawnedGuildianZoneControllers[i].GuildianZoneView = guilidanZoneView;
 						}
