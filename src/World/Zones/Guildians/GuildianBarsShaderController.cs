@@ -134,11 +134,10 @@ namespace World.Zones.Guildians
             
             isUpdateRequired = false;
 
-            // The scan stops at the first empty slot, so only the run of occupied slots starting
-            // at index 0 is refreshed.
-            for (var i = 0; i < pixelIndexToBarsShaderView.Length && pixelIndexToBarsShaderView[i] != null; i++)
+            // Every slot is scanned; empty slots are skipped.
+            for (var i = 0; i < pixelIndexToBarsShaderView.Length; i++)
             {
-                if (!pixelIndexToBarsShaderView[i].IsDirty) 
+                if (pixelIndexToBarsShaderView[i] == null || !pixelIndexToBarsShaderView[i].IsDirty) 
                     continue;
                 
                 lookUpPixels[i] = pixelIndexToBarsShaderView[i].ShaderPixelData;
