@@ -92,6 +92,8 @@ namespace World.Zones.Guildians
             }
 
             TurnActionCompleted = null;
+            Despawned = null;
+            ReturnToGuildhall = null;
             ZoneTurnDispatcher = null;
             OwnerCityZoneBasedIndex = -1;
             IsDespawned = true;
