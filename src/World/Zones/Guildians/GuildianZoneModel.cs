@@ -93,6 +93,7 @@ namespace World.Zones.Guildians
             // stat or damage call.
             GuildianItemModel = null;
             damageApplied = 0;
+            GuildianAbilitiesDisabled = false;
         }
     }
 }
