@@ -110,16 +110,17 @@ namespace World.Zones.Quests
 		public void SetTextActive(bool active)
 		{
 			isTextActive = active;
+			bool showText = isTextActive;
 			// Special quests never show stat text, whatever the global toggle is.
 			if (questType == QuestType.Special)
 			{
-				isTextActive = false;
+				showText = false;
 			}
 
-			statTextMiddle.gameObject.SetActive(isTextActive);
-			statTextRight.gameObject.SetActive(isTextActive);
-			goldCardMultiplier.gameObject.SetActive(goldMultiplierVisible && isTextActive);
-			xpCardMultiplier.gameObject.SetActive(xpMultiplierVisible && isTextActive);
+			statTextMiddle.gameObject.SetActive(showText);
+			statTextRight.gameObject.SetActive(showText);
+			goldCardMultiplier.gameObject.SetActive(goldMultiplierVisible && showText);
+			xpCardMultiplier.gameObject.SetActive(xpMultiplierVisible && showText);
 		}
 
 		public void SetQuestIndex(int zoneBasedIndex)
