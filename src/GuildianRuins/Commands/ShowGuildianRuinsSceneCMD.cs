@@ -58,7 +58,7 @@ namespace GuildianRuins.Commands
 			List<Camera> localDisabledCameras = new List<Camera>();
 			for(int i = 0; i < cameras.Length; i++)
 			{
-				if(cameras[i] != guildianRuinsSceneView.MainCamera && cameras[i].gameObject.activeSelf)
+				if(cameras[i] != guildianRuinsSceneView.MainCamera && cameras[i].gameObject.activeSelf && cameras[i].enabled)
 				{
 					localDisabledCameras.Add(cameras[i]);
 					cameras[i].enabled = false;

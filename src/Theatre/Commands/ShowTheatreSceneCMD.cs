@@ -56,9 +56,9 @@ namespace Theatre.Commands
 
             for (int i = 0; i < allCamerasOnScene.Length; ++i)
             {
-                // Only cameras on active objects are recorded, so closing the theatre re-enables
+                // Only enabled cameras on active objects are recorded, so closing the theatre re-enables
                 // just those it switched off.
-                if (allCamerasOnScene[i] != theatreSceneView.MainCamera && allCamerasOnScene[i].gameObject.activeSelf)
+                if (allCamerasOnScene[i] != theatreSceneView.MainCamera && allCamerasOnScene[i].gameObject.activeSelf && allCamerasOnScene[i].enabled)
                 {
                     disabledCamerasList.Add(allCamerasOnScene[i]);
                     allCamerasOnScene[i].enabled = false;

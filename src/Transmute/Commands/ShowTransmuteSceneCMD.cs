@@ -54,9 +54,9 @@ namespace Transmute.Commands
             List<Camera> disabledCameras = new List<Camera>();
             for ( int i = 0; i < cameras.Length; i++ )
             {
-                // Only cameras on active objects, other than the scene's own camera, are disabled
+                // Only enabled cameras on active objects, other than the scene's own camera, are disabled
                 // and recorded so they can be restored on close.
-                if ( cameras[i] != transmuteSceneView.MainCamera && cameras[i].gameObject.activeSelf )
+                if ( cameras[i] != transmuteSceneView.MainCamera && cameras[i].gameObject.activeSelf && cameras[i].enabled )
                 {
                     disabledCameras.Add(cameras[i]);
                     cameras[i].enabled = false;
