@@ -83,10 +83,11 @@ namespace AnimatedTextureAtlas {
 		}
 
 		public override void SetLookupIndex( int index, int lookUpTextureDimension ) {
+			int previousIndex = textureLookupIndex;
 			textureLookupIndex = index;
 
-			// The mesh is only created on the first call; later index changes do not rebuild uv2.
-			if( _meshFilter == null ) {
+			// The mesh is created on the first call, and rebuilt when the index changes so uv2 points at the new slot.
+			if( _meshFilter == null || index != previousIndex ) {
 				MeshFilter.mesh = createQuadMesh( index, lookUpTextureDimension );
 			}
 		}
