@@ -12,12 +12,7 @@ namespace Game.Tests
 		[Fact]
 		public void BuyingTheFirstQuestSendsItsEventsToTheServer()
 		{
-			Host.Start();
-			Host.Wait(20f);
-			Host.Click("QuestNode0/QuestNodeUIButton");
-			Host.Wait(1f);
-			Host.Click("selectQuestButtonBase");
-			Host.Wait(1f);
+			StartAndBuyTheFirstQuest();
 
 			string playFabId = AppContext.Container.GetRegisteredInstance<PlayerModel>().playFabID;
 			PlayerEvent step = Players.Find(playFabId).Events.Single(e => e.EventName == "TutorialStepComplete");

@@ -115,15 +115,7 @@ namespace Game.Tests
 		[Fact]
 		public void UpgradingACardRaisesItsLevelAndBuffForItsGoldAndSaves()
 		{
-			StartOwning("csg_explorer", "cs_explorer_a", "bc_explorer_explore", "bc_explorer_explore");
-			Game.Click("EquipButton");
-			Game.Wait(2f);
-			Game.Click("TutorialStep7");
-			Game.Wait(2f);
-			Game.Click("cardDetailsButton");
-			Game.Wait(1f);
-			Game.Click("UpgradeCardButton");
-			Game.Wait(5f);
+			EquipAndUpgradeTheExplorersCard(5f);
 
 			Assert.Equal(1, Card("bc_explorer_explore").BuffModel.Level_ZeroBased);
 			Assert.Equal(35d, ((Inventory.Guildians.GuildianItemModel)Player.InventoryModel.GetItemByID("g0")).ExploreBuffQueryResult.BaseAndBuffsTotal);
@@ -148,15 +140,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnEquippedUpgradedCardIsBackInItsSlotAfterARestart()
 		{
-			StartOwning("csg_explorer", "cs_explorer_a", "bc_explorer_explore", "bc_explorer_explore");
-			Game.Click("EquipButton");
-			Game.Wait(2f);
-			Game.Click("TutorialStep7");
-			Game.Wait(2f);
-			Game.Click("cardDetailsButton");
-			Game.Wait(1f);
-			Game.Click("UpgradeCardButton");
-			Game.Wait(1f);
+			EquipAndUpgradeTheExplorersCard(1f);
 
 			Restart();
 
@@ -194,6 +178,20 @@ namespace Game.Tests
 
 			BuffCardSlotItemModel lockedSlot = (BuffCardSlotItemModel)AppContext.Container.GetRegisteredInstance<CatalogModel>().GetItemByID("cs_zone1_a").Clone();
 			Assert.Throws<Exception>(() => lockedSlot.CardItemModel = Card("bc_explore_gold"));
+		}
+
+		/// <summary>Owns the explorer's slot and two of its cards, equips one there and upgrades it from its details.</summary>
+		private void EquipAndUpgradeTheExplorersCard(float waitSeconds)
+		{
+			StartOwning("csg_explorer", "cs_explorer_a", "bc_explorer_explore", "bc_explorer_explore");
+			Game.Click("EquipButton");
+			Game.Wait(2f);
+			Game.Click("TutorialStep7");
+			Game.Wait(2f);
+			Game.Click("cardDetailsButton");
+			Game.Wait(1f);
+			Game.Click("UpgradeCardButton");
+			Game.Wait(waitSeconds);
 		}
 
 		private static string[] VisibleCards()

@@ -37,6 +37,16 @@ namespace Game.Tests
 			return AppContext.Container.GetRegisteredInstance<WorldController>().VisibleZoneController;
 		}
 
+		/// <summary>Starts the game and buys zone0's first quest through its quest view.</summary>
+		protected void StartAndBuyTheFirstQuest()
+		{
+			StartInZone0();
+			Host.Click("QuestNode0/QuestNodeUIButton");
+			Host.Wait(1f);
+			Host.Click("selectQuestButtonBase");
+			Host.Wait(1f);
+		}
+
 		/// <summary>Buys a node's quest as the quest view does, and updates the nodes it unlocks.</summary>
 		protected static void Buy(ZoneController zone, QuestNodeModel node)
 		{

@@ -12,12 +12,7 @@ namespace Game.Tests
 		[Fact]
 		public void PlayingTheFirstQuestAdvancesTheTutorialAndSavesItsCriticalStep()
 		{
-			Host.Start();
-			Host.Wait(20f);
-			Host.Click("QuestNode0/QuestNodeUIButton");
-			Host.Wait(1f);
-			Host.Click("selectQuestButtonBase");
-			Host.Wait(1f);
+			StartAndBuyTheFirstQuest();
 			Host.Click("CloseButton");
 			Host.Wait(5f);
 

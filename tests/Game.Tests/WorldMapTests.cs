@@ -67,14 +67,8 @@ namespace Game.Tests
 			Host.Wait(2f);
 			Host.Click("selectQuestButtonBase");
 			Host.Wait(5f);
-			SaveGameData save = SaveGameData.FromModels(AppContext.Container.GetRegisteredInstance<WorldController>(), Player, DateTime.UtcNow.AddHours(-3));
-			AppContext.Container.GetRegisteredInstance<SaveGameService>().SaveGame(save);
-			Host.Wait(1f);
-
-			Engine.Reset();
-			GameHost secondStart = new GameHost(TextWriter.Null);
-			secondStart.Start();
-			secondStart.Wait(20f);
+			SaveGameData save;
+			GameHost secondStart = RestartFromASaveAt(DateTime.UtcNow.AddHours(-3), out save);
 
 			Assert.Contains("You were away for 3h", secondStart.Show());
 			Assert.True(Player.PlayerLevelModel.Level > save.PlayerModelSaveData.Level);
@@ -84,14 +78,7 @@ namespace Game.Tests
 		public void AStartWithASaveAheadOfTheServersClockShowsNoProgressAndTheCloseButton()
 		{
 			StartInZone0();
-			SaveGameData save = SaveGameData.FromModels(AppContext.Container.GetRegisteredInstance<WorldController>(), Player, DateTime.UtcNow.AddHours(1));
-			AppContext.Container.GetRegisteredInstance<SaveGameService>().SaveGame(save);
-			Host.Wait(1f);
-
-			Engine.Reset();
-			GameHost secondStart = new GameHost(TextWriter.Null);
-			secondStart.Start();
-			secondStart.Wait(20f);
+			RestartFromASaveAt(DateTime.UtcNow.AddHours(1), out _);
 
 			Assert.False(AppContext.Container.GetRegisteredInstance<WorldModel>().IsApplyingOfflineProgress);
 			Assert.True(UnityEngine.Object.FindObjectOfType<OfflineProgressUIView>().CloseViewButton.gameObject.activeSelf);
@@ -133,6 +120,20 @@ namespace Game.Tests
 			Host.Wait(30f);
 
 			Assert.Equal("zone0", VisibleZoneID);
+		}
+
+		/// <summary>Saves the game as at that time, then starts it again on a fresh engine.</summary>
+		private GameHost RestartFromASaveAt(DateTime savedAt, out SaveGameData save)
+		{
+			save = SaveGameData.FromModels(AppContext.Container.GetRegisteredInstance<WorldController>(), Player, savedAt);
+			AppContext.Container.GetRegisteredInstance<SaveGameService>().SaveGame(save);
+			Host.Wait(1f);
+
+			Engine.Reset();
+			GameHost secondStart = new GameHost(TextWriter.Null);
+			secondStart.Start();
+			secondStart.Wait(20f);
+			return secondStart;
 		}
 
 		private PlayerModel Player
