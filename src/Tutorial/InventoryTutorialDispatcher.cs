@@ -18,9 +18,8 @@ namespace Tutorial
       {
         for (int i = 0; i < TutorialActionModels.Count; i++)
         {
-          // Matches by item ID only. Completed steps are not filtered here, so every later grant
-          // of the item dispatches again.
-          if (TutorialActionModels[i].TutorialActionType == TutorialActionType.ItemEarned &&
+          if (!playerTutorialProgressData.IsStepComplete(TutorialActionModels[i].TutorialStep) &&
+             TutorialActionModels[i].TutorialActionType == TutorialActionType.ItemEarned &&
              TutorialActionModels[i].Param1 == rawGrantedItem.ItemID)
           {
             dispatchTutorialBlock(TutorialActionModels[i]);

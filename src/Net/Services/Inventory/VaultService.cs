@@ -130,7 +130,12 @@ namespace Net.Services.Inventory
         {
             if (ContainerOpened != null)
             {
-                string cloudScriptResult = InventoryNetUtils.ParseCloudScriptResult(result).Trim();
+                string cloudScriptResult = InventoryNetUtils.ParseCloudScriptResult(result)?.Trim();
+                if (cloudScriptResult == null)
+                {
+                    onTentContainersUnlockFailed(null);
+                    return;
+                }
                 //example - 9e7e06de-37fc-4e55-92ec-cdf1b59a7040:QUW558J3MNKVP46:1:0, ...
                 string[] chestResults = cloudScriptResult.Split(',');
 
@@ -203,10 +208,13 @@ namespace Net.Services.Inventory
         {
             if(ChestsMelted != null)
             {
-                string ouput = InventoryNetUtils.ParseCloudScriptResult(result).Trim();
+                string ouput = InventoryNetUtils.ParseCloudScriptResult(result)?.Trim();
 
                 if (ouput == null)
+                {
+                    onChestsMeltingFailed(null);
                     return;
+                }
 
                 int xpAwarded = int.Parse(ouput);
 
